@@ -1,0 +1,186 @@
+using System.Drawing;
+using System.Drawing.Printing;
+using WelvaRa.Drawings;
+
+namespace WelvaRa.GdiReport
+{
+	public partial class Report
+	{
+		private string title = "Untitled Report";
+		private ReportCell content = new ReportCell();
+		private ReportCell pageHeader = new ReportCell();
+		private ReportCell pageFooter = new ReportCell();
+		private bool insertPageNumber = true;
+		private StringAlignment pageNumberAlignment = StringAlignment.Center;
+		private int pagePrinted = 0;
+		private int currentPage = 1;
+		
+		public PaperKind PreferredPaperKind = PaperKind.A4;
+		public int PreferredPaperLeftMargin = 50;
+		public int PreferredPaperRightMargin = 50;
+		public int PreferredPaperTopMargin = 50;
+		public int PreferredPaperBottomMargin = 50;
+		public bool PreferredLanscape = false;
+
+		public Report()
+		{
+		}
+
+		/// <summary>
+		/// Only the first Report row is read. With no rows, every setting keeps its default and the
+		/// three cells stay empty.
+		/// </summary>
+		public Report(ReportData ds)
+		{
+			if (ds.Report.Rows.Count > 0)
+			{
+				ReportData.ReportRow reportRow = (ReportData.ReportRow) ds.Report.Rows[0];
+				this.Title = reportRow.Title;
+				this.InsertPageNumber = reportRow.InsertPageNumber;
+				// Alignment and paper kind are stored as plain integers and cast back without
+				// range checks.
+				this.PageNumberAlignment = (StringAlignment) reportRow.PageNumberAlignment;
+				// Each cell is found by the ID that SaveToDataSet stored in the Report row.
+				this.PageHeader = new ReportCell(ds, reportRow.HeaderCellID);
+				this.Content = new ReportCell(ds, reportRow.ContentCellID);
+				this.PageFooter = new ReportCell(ds, reportRow.FooterCellID);
+
+				this.PreferredPaperKind = (PaperKind) reportRow.PaperKind;
+				this.PreferredPaperLeftMargin = reportRow.LeftMargin;
+				this.PreferredPaperRightMargin = reportRow.RightMargin;
+				this.PreferredPaperTopMargin = reportRow.TopMargin;
+				this.PreferredPaperBottomMargin = reportRow.BottomMargin;
+				this.PreferredLanscape = reportRow.Landscape;
+			}
+		}
+
+		public virtual string Title
+		{
+			get
+			{
+				return this.title;
+			}
+			set
+			{
+				this.title = value;
+			}
+		}
+
+		public virtual ReportCell Content
+		{
+			get
+			{
+				return this.content;
+			}
+			set
+			{
+				this.content = value;
+			}
+		}
+
+		public virtual ReportCell PageHeader
+		{
+			get
+			{
+				return this.pageHeader;
+			}
+			set
+			{
+				this.pageHeader = value;
+			}
+		}
+
+		public virtual ReportCell PageFooter
+		{
+			get
+			{
+				return this.pageFooter;
+			}
+			set
+			{
+				this.pageFooter = value;
+			}
+		}
+
+		public bool InsertPageNumber
+		{
+			get
+			{
+				return this.insertPageNumber;
+			}
+			set
+			{
+				this.insertPageNumber = value;
+			}
+		}
+
+		public StringAlignment PageNumberAlignment
+		{
+			get
+			{
+				return this.pageNumberAlignment;
+			}
+			set
+			{
+				this.pageNumberAlignment = value;
+			}
+		}
+
+		public int PagePrinted
+		{
+			get
+			{
+				return this.pagePrinted;
+			}
+		}
+
+		/// <summary>
+		/// Draws at a display resolution of 100.
+		/// </summary>
+		public bool DrawToGraphics(Graphics gph, ReportPageInfo pageInfo)
+		{
+			return DrawToGraphics(gph, pageInfo, 100);
+		}
+
+		/// <summary>
+		/// Rewinds printing to the first page, including the saved position of every cell, so the
+		/// report can be drawn again from the start.
+		/// </summary>
+		public void ResetStates()
+		{
+			this.pagePrinted = 0;
+			this.currentPage = 1;
+			this.Content.ResetStates();
+			this.PageHeader.ResetStates();
+			this.PageFooter.ResetStates();
+		}
+
+		/// <summary>
+		/// Writes one Report row plus rows for all nested cells. The constructor taking ReportData
+		/// reads this back.
+		/// </summary>
+		public ReportData SaveToDataSet()
+		{
+			ReportData ds = new ReportData();
+			ReportData.ReportRow row = ds.Report.NewReportRow();
+			ds.Report.Rows.Add(row);
+			row.Title = this.Title;
+			row.InsertPageNumber = this.InsertPageNumber;
+			row.PageNumberAlignment = (int) this.PageNumberAlignment;
+			// Top-level cells get rowId 0. The returned cell ID is what the loading constructor
+			// looks up.
+			row.HeaderCellID = this.PageHeader.SaveToDataSet(ds, 0);
+			row.ContentCellID = this.Content.SaveToDataSet(ds, 0);
+			row.FooterCellID = this.PageFooter.SaveToDataSet(ds, 0);
+
+			row.PaperKind = (int) PreferredPaperKind;
+			row.LeftMargin = PreferredPaperLeftMargin;
+			row.RightMargin = PreferredPaperRightMargin;
+			row.TopMargin = PreferredPaperTopMargin;
+			row.BottomMargin = PreferredPaperBottomMargin;
+			row.Landscape = PreferredLanscape;
+
+			return ds;
+		}
+	}
+}

@@ -1,0 +1,697 @@
+using System;
+using System.Collections;
+using System.Drawing;
+using System.Data;
+using System.IO;
+using System.Xml.Serialization;
+using WelvaRa.Drawings;
+
+namespace WelvaRa.GdiReport
+{
+	/// <summary>
+	/// One box of the layout. It holds text, RTF, a bitmap or a vector image, framed by borders and
+	/// margins, and can also hold a nested Table and Group. It can build a whole report wrapper
+	/// from a DataTable or DataSet.
+	/// </summary>
+	public class ReportCell
+	{
+		public ReportGroup Group = null;
+		public ReportTable Table = null;
+		
+		/// <summary>
+		/// The public keyword here applies to BackgroundColor below the comment.
+		/// </summary>
+		public
+
+		// properties relating to backgrounds
+		Color BackgroundColor = Color.Transparent;
+		public bool ExtendBackgroundColorToBottom = true;
+
+		// properties relating to borders
+		public float LeftBorderWidth = 0, RightBorderWidth = 0, 
+			TopBorderWidth = 0, BottomBorderWidth = 0;
+		public Color LeftBorderColor = Color.Black, RightBorderColor = Color.Black, 
+			TopBorderColor = Color.Black, BottomBorderColor = Color.Black;
+		public bool ExtendBordersToBottom = true;
+		public bool ExtendBordersToRight = false;
+
+		// properties relating to margins 
+		public float LeftMargin = 0, RightMargin = 0, TopMargin = 0, BottomMargin = 0;
+
+		
+		// properties relating to output of the cell to document
+		internal string Name = "";
+
+		public string Rtf = ""; 
+		public string Text = "";
+		public Font Font = new Font("Tahoma", 7, FontStyle.Regular, GraphicsUnit.Point);
+		public Color TextColor = Color.Black;
+		public StringFormat Format = new StringFormat();
+
+		public Image Image = null;
+
+		public IVectorImage VectorImage = null;
+		
+		public ReportCellImageSizeMode ImageSizeMode = ReportCellImageSizeMode.Actual;
+
+		public ReportCellSizeMode WidthSizeMode = ReportCellSizeMode.Percentage;
+		/// <summary>
+		/// How Width is read depends on WidthSizeMode. The generated caption cell uses 250 with
+		/// Absolute.
+		/// </summary>
+		public float Width = 1;
+
+		public bool AutoPageBreak = true;
+		public bool ForceNewPage = false;
+
+		/// <summary>
+		/// Every constructor assigns this shared instance to Font, replacing the field initializer.
+		/// Cells therefore share one Font object until it is reassigned.
+		/// </summary>
+		public static Font DefaultFont = new Font("Tahoma", 7, FontStyle.Regular, GraphicsUnit.Point);
+
+		/// <summary>
+		/// Print position kept between pages. SaveStates, LoadStates and ResetStates keep it in
+		/// step with the nested group and table.
+		/// </summary>
+		protected int lastPrintChar = 0;
+
+		public string NodeName = "";
+
+		public ReportCell()
+		{
+			Font = DefaultFont;
+		}
+
+		public ReportCell(DataTable tbl)
+		{
+			Font = DefaultFont;
+			ReportCellFromDataTable(tbl);
+		}
+
+		public ReportCell(DataTable tbl, ReportRow gridTemplateRow)
+		{
+			Font = DefaultFont;
+			ReportCellFromDataTable(tbl, gridTemplateRow);
+		}
+
+		public ReportCell(DataTable tbl, ReportRow headerTemplateRow, ReportRow gridTemplateRow, ReportRow footerTemplateRow)
+		{
+			Font = DefaultFont;
+			ReportCellFromDataTable(tbl, headerTemplateRow, gridTemplateRow, footerTemplateRow);
+		}
+
+		public ReportCell(DataSet ds)
+		{
+			Font = DefaultFont;
+			ReportCellFromDataSet(ds);
+		}
+
+		public ReportCell(DataSet ds, ReportRow gridTemplateRow)
+		{
+			Font = DefaultFont;
+			ReportCellFromDataSet(ds, gridTemplateRow);
+		}
+
+		public ReportCell(DataSet ds, ReportRow headerTemplateRow, ReportRow gridTemplateRow, ReportRow footerTemplateRow)
+		{
+			Font = DefaultFont;
+			ReportCellFromDataSet(ds, headerTemplateRow, gridTemplateRow, footerTemplateRow);
+		}
+
+		internal ReportCell(ReportData ds, int id)
+		{
+			Font = DefaultFont;
+
+			// Only the first row with this ID is used. If none matches, the cell keeps all its
+			// defaults.
+			ReportData.CellRow[] rows = (ReportData.CellRow[]) ds.Cell.Select(ds.Cell.IDColumn.ColumnName + "=" + id);
+			
+			if (rows.Length > 0)
+			{
+				ReportData.CellRow row = rows[0];
+				this.BackgroundColor = System.Drawing.Color.FromArgb(row.BackgroundColor);
+				this.ExtendBackgroundColorToBottom = row.ExtendBackgroundColorToBottom;
+
+				this.LeftBorderWidth = row.LeftBorderWidth;
+				this.RightBorderWidth = row.RightBorderWidth;
+				this.TopBorderWidth = row.TopBorderWidth;
+				this.BottomBorderWidth = row.BottomBorderWidth;
+				this.LeftBorderColor = System.Drawing.Color.FromArgb(row.LeftBorderColor);
+				this.RightBorderColor = System.Drawing.Color.FromArgb(row.RightBorderColor);
+				this.TopBorderColor = System.Drawing.Color.FromArgb(row.TopBorderColor);
+				this.BottomBorderColor = System.Drawing.Color.FromArgb(row.BottomBorderColor);
+				this.ExtendBordersToBottom = row.ExtendBordersToBottom;
+				this.ExtendBordersToRight = row.ExtendBordersToRight;
+
+				this.LeftMargin = row.LeftMargin;
+				this.RightMargin = row.RightMargin;
+				this.TopMargin = row.TopMargin;
+				this.BottomMargin = row.BottomMargin;
+				
+				this.Rtf = row.Rtf;
+				this.Text = row.Text;
+				// Rebuilt from the Font.ToString() text and style written by SaveToDataSet, so
+				// both sides must agree on that format.
+				this.Font = Lib.ParseFont(row.Font, row.FontStyle);
+				this.TextColor = System.Drawing.Color.FromArgb(row.TextColor);
+
+				this.Format.Alignment = (StringAlignment) row.Format_Alignment;
+				this.Format.FormatFlags = (StringFormatFlags) row.Format_FormatFlags;
+				this.Format.LineAlignment = (StringAlignment) row.Format_LineAlignment;
+				this.Format.Trimming = (StringTrimming) row.Format_Trimming;
+
+				this.ImageSizeMode = (ReportCellImageSizeMode) row.ImageSizeMode;
+				this.WidthSizeMode = (ReportCellSizeMode) row.WidthSizeMode;
+				this.Width = row.Width;
+				this.AutoPageBreak = row.AutoPageBreak;
+				this.ForceNewPage = row.ForceNewPage;
+				
+				// Typed row accessors throw on DBNull, so each optional column is tested before it
+				// is read.
+				if (!row.IsImageNull())
+				{
+					// The stream is left open because GDI+ may keep reading it for as long as the
+					// Bitmap lives.
+					MemoryStream ms = new MemoryStream(row.Image);
+					this.Image = new Bitmap(ms);
+				}
+				if (!row.IsVectorImageNull())
+				{
+					// The bytes hold the chart dataset as XML, as SaveToDataSet writes it.
+					this.VectorImage = ChartLib.GetChartFromDataSet(row.VectorImage);
+				}
+				if (!row.IsTableIDNull())
+				{
+					// Nested tables and groups load recursively through their own IDs.
+					this.Table = new ReportTable(ds, row.TableID);
+				}
+				if (!row.IsGroupIDNull())
+				{
+					this.Group = new ReportGroup(ds, row.GroupID);
+				}
+			}
+		}
+
+		/// <summary>
+		/// The DataTable builders turn this cell into a report wrapper and place the data group in
+		/// the wrapper's third row.
+		/// </summary>
+		void ReportCellFromDataTable(DataTable tbl)
+		{
+			ReportCell groupCell = GetGroupCellForDataTableReportCell(tbl);
+
+			groupCell.Group = new ReportGroup(tbl);
+		}
+
+		void ReportCellFromDataTable(DataTable tbl, ReportRow gridTemplateRow)
+		{
+			ReportCell groupCell = GetGroupCellForDataTableReportCell(tbl);
+
+			groupCell.Group = new ReportGroup(tbl, gridTemplateRow);
+		}
+
+		void ReportCellFromDataTable(DataTable tbl, ReportRow headerTemplateRow, ReportRow gridTemplateRow, ReportRow footerTemplateRow)
+		{
+			ReportCell groupCell = GetGroupCellForDataTableReportCell(tbl);
+
+			groupCell.Group = new ReportGroup(tbl, headerTemplateRow, gridTemplateRow, footerTemplateRow);
+		}
+
+		/// <summary>
+		/// Replaces this cell's Table with four rows: title, caption (left text, right timestamp),
+		/// an empty cell for the group, and an end line. It returns that empty cell.
+		/// </summary>
+		ReportCell GetGroupCellForDataTableReportCell(DataTable tbl)
+		{
+			this.SetBorders(0);
+			this.Table = new ReportTable();
+
+			ReportRow titleRow	= new ReportRow();
+			ReportRow captionRow	= new ReportRow();
+			ReportRow groupRow = new ReportRow();
+			ReportRow sumRow	= new ReportRow();
+
+			this.Table.Rows.Add(titleRow);
+			this.Table.Rows.Add(captionRow);
+			this.Table.Rows.Add(groupRow);
+			this.Table.Rows.Add(sumRow);
+
+			ReportCell titleCell = new ReportCell();
+			titleRow.Cells.Add(titleCell);
+
+			ReportCell captionCellLeft = new ReportCell();
+			ReportCell captionCellRight = new ReportCell();
+			captionRow.Cells.Add(captionCellLeft);
+			captionRow.Cells.Add(captionCellRight);
+
+			ReportCell groupCell = new ReportCell();
+			groupRow.Cells.Add(groupCell);
+
+			ReportCell sumCell = new ReportCell();
+			sumRow.Cells.Add(sumCell);
+
+			// title
+			if (tbl.ExtendedProperties.Contains("TableName"))
+			{
+				titleCell.Text =  tbl.ExtendedProperties["TableName"].ToString();
+			}
+			else
+			{
+				titleCell.Text = tbl.TableName;
+			}
+			titleCell.Format.Alignment = StringAlignment.Center;
+			titleCell.Font = new Font("Tahoma", 10, FontStyle.Bold, GraphicsUnit.Point);
+			titleCell.SetBorders(0);
+			
+			// caption
+			captionCellLeft.SetBorders(0);
+			captionCellLeft.BottomMargin = 10;
+			captionCellLeft.Text = "";
+			// Every other extended property is appended as key then value with no separator. Key
+			// "Region: " with value "North" gives "Region: North", so keys must carry their own
+			// punctuation.
+			foreach (string key in tbl.ExtendedProperties.Keys)
+			{
+				if (key != "TableName")
+				{
+                    captionCellLeft.Text += key + tbl.ExtendedProperties[key].ToString();
+				}
+			}
+			// Local time on a 12-hour clock with an AM/PM marker, taken when the layout is built
+			// rather than when it prints.
+			captionCellRight.Text = "Printed On : " + DateTime.Now.ToString("dd MMM yyyy (ddd) hh:mm tt");
+			captionCellRight.BottomMargin = 10;
+			// Fixed width of 250 in Absolute mode, whatever the page width.
+			captionCellRight.Width = 250;
+			captionCellRight.WidthSizeMode = ReportCellSizeMode.Absolute;
+			captionCellRight.Format.Alignment = StringAlignment.Far;
+			captionCellRight.SetBorders(0);
+			
+			// no results
+			groupCell.SetBorders(0);
+
+			// footer
+			sumCell.SetBorders(0);
+			sumCell.Format.Alignment = StringAlignment.Center;
+			sumCell.TopMargin = 10;
+			sumCell.Text = "- End of Report -";
+			
+			return groupCell;
+		}
+
+        /// <summary>
+        /// One row per table sits between caption and footer. Each table gets a full DataTable
+        /// wrapper of its own, so its title, caption, timestamp and end line appear inside the
+        /// dataset's.
+        /// </summary>
+        void ReportCellFromDataSet(DataSet ds)
+		{
+            ArrayList rows = GetGroupRowsForDataSetReportCell(ds);
+
+            for (int i = 0; i < ds.Tables.Count; i++)
+			{
+                // Always true, since the helper creates exactly one row per table.
+                if (i < rows.Count)
+				{
+                    ReportCell tableCell = new ReportCell(ds.Tables[i]);
+					tableCell.SetBorders(0);
+
+					((ReportRow) rows[i]).Cells.Add(tableCell);
+				}
+			}
+		}
+
+		void ReportCellFromDataSet(DataSet ds, ReportRow gridTemplateRow)
+		{
+			ArrayList rows = GetGroupRowsForDataSetReportCell(ds);
+			
+			for (int i = 0; i < ds.Tables.Count; i++)
+			{
+				if (i < rows.Count)
+				{
+					ReportCell tableCell = new ReportCell(ds.Tables[i], gridTemplateRow);
+					tableCell.SetBorders(0);
+
+					((ReportRow) rows[i]).Cells.Add(tableCell);
+				}
+			}
+		}
+
+		void ReportCellFromDataSet(DataSet ds, ReportRow headerTemplateRow, ReportRow gridTemplateRow, ReportRow footerTemplateRo)
+		{
+			ArrayList rows = GetGroupRowsForDataSetReportCell(ds);
+			
+			for (int i = 0; i < ds.Tables.Count; i++)
+			{
+				if (i < rows.Count)
+				{
+					ReportCell tableCell = new ReportCell(ds.Tables[i], headerTemplateRow, gridTemplateRow, footerTemplateRo);
+					tableCell.SetBorders(0);
+
+					((ReportRow) rows[i]).Cells.Add(tableCell);
+				}
+			}
+		}
+
+        /// <summary>
+        /// Same wrapper as for a DataTable, but with a "DataSetName" override and one empty row per
+        /// table. The rows are in table order, so rows[i] belongs to ds.Tables[i].
+        /// </summary>
+        ArrayList GetGroupRowsForDataSetReportCell(DataSet ds)
+        {
+            this.SetBorders(0);
+            this.Table = new ReportTable();
+
+			ReportRow titleRow	= new ReportRow();
+			this.Table.Rows.Add(titleRow);
+
+			ReportCell titleCell = new ReportCell();
+			titleRow.Cells.Add(titleCell);
+			
+
+			// dataset title
+			if (ds.ExtendedProperties.Contains("DataSetName"))
+			{
+				titleCell.Text =  ds.ExtendedProperties["DataSetName"].ToString();
+			}
+			else
+			{
+				titleCell.Text = ds.DataSetName;
+			}
+			titleCell.Format.Alignment = StringAlignment.Center;
+			titleCell.Font = new Font("Tahoma", 10, FontStyle.Bold, GraphicsUnit.Point);
+			titleCell.SetBorders(0);
+
+			ReportRow captionRow	= new ReportRow();
+            this.Table.Rows.Add(captionRow);
+
+			ReportCell captionCellLeft = new ReportCell();
+			ReportCell captionCellRight = new ReportCell();
+			captionRow.Cells.Add(captionCellLeft);
+			captionRow.Cells.Add(captionCellRight);
+
+			// dataset caption
+			captionCellLeft.SetBorders(0);
+			captionCellLeft.BottomMargin = 10;
+			captionCellLeft.Text = "";
+			foreach (string key in ds.ExtendedProperties.Keys)
+			{
+				if (key != "DataSetName")
+				{
+					captionCellLeft.Text += key + ds.ExtendedProperties[key].ToString();
+				}
+			}
+			captionCellRight.Text = "Printed On : " + DateTime.Now.ToString("dd MMM yyyy (ddd) hh:mm tt");
+			captionCellRight.BottomMargin = 10;
+			captionCellRight.Width = 250;
+			captionCellRight.WidthSizeMode = ReportCellSizeMode.Absolute;
+			captionCellRight.Format.Alignment = StringAlignment.Far;
+			captionCellRight.SetBorders(0);
+
+
+			ArrayList rows = new ArrayList();
+
+			for (int i = 0; i < ds.Tables.Count; i++)
+			{
+				ReportRow tableRow = new ReportRow();
+				this.Table.Rows.Add(tableRow);
+				rows.Add(tableRow);
+			}
+
+			ReportRow footerRow	= new ReportRow();
+            this.Table.Rows.Add(footerRow);
+
+			ReportCell footerCell = new ReportCell();
+			footerRow.Cells.Add(footerCell);
+
+			// dataset footer
+			footerCell.SetBorders(0);
+			footerCell.Format.Alignment = StringAlignment.Center;
+			footerCell.TopMargin = 10;
+			footerCell.Text = "- End of Report -";
+			
+			return rows;
+		}
+
+		public void SetBorders(float leftW, float rightW, float topW, float bottomW, Color leftC, Color rightC, Color topC, Color bottomC)
+		{
+			this.LeftBorderWidth = leftW;
+			this.RightBorderWidth = rightW;
+			this.TopBorderWidth = topW;
+			this.BottomBorderWidth = bottomW;
+			this.LeftBorderColor = leftC;
+			this.RightBorderColor = rightC;
+			this.TopBorderColor = topC;
+			this.BottomBorderColor = bottomC;
+		}
+
+		public void SetBorders(float leftW, float rightW, float topW, float bottomW)
+		{
+			this.LeftBorderWidth = leftW;
+			this.RightBorderWidth = rightW;
+			this.TopBorderWidth = topW;
+			this.BottomBorderWidth = bottomW;
+		}
+
+		public void SetBorders(Color leftC, Color rightC, Color topC, Color bottomC)
+		{
+			this.LeftBorderColor = leftC;
+			this.RightBorderColor = rightC;
+			this.TopBorderColor = topC;
+			this.BottomBorderColor = bottomC;
+		}
+
+		public void SetBorders(float w, Color c)
+		{
+			this.SetBorders(w, w, w, w, c, c, c, c);
+		}
+
+		/// <summary>
+		/// Zeroes every border width and leaves the colours as they are. The colour-only overload
+		/// likewise keeps the widths.
+		/// </summary>
+		public void SetBorders(float w)
+		{
+			this.SetBorders(w, w, w, w);
+		}
+
+		public void SetBorders(Color c)
+		{
+			this.SetBorders(c, c, c, c);
+		}
+
+		public void SetMargins(float leftW, float rightW, float topW, float bottomW)
+		{
+			this.LeftMargin = leftW;
+			this.RightMargin = rightW;
+			this.TopMargin = topW;
+			this.BottomMargin = bottomW;
+		}
+
+		public void SetMargins(float w)
+		{
+			this.SetMargins(w, w, w, w);
+		}
+
+		// for rendering as images
+		public void SaveVectorImage(int w, string path)
+		{
+			// BestFit scales the vector image so its width fills w minus horizontal margins and
+			// borders, rounded up. With w 500, margins 10 and 10, and borders 1 and 1, the target
+			// is 478.
+			if (ImageSizeMode == ReportCellImageSizeMode.BestFit)
+			{
+				// adapt the size of the image to fit
+				float ratio = (float) ((w - (Math.Ceiling(this.LeftMargin + this.RightMargin + this.LeftBorderWidth + this.RightBorderWidth))) / this.VectorImage.Width);
+				// The new size is written back into VectorImage. A 956 by 400 image at ratio 0.5
+				// becomes 478 by 200.
+				VectorImage.Width = (int) Math.Floor(VectorImage.Width * ratio);
+				VectorImage.Height = (int) Math.Floor(VectorImage.Height * ratio);
+			}
+
+			Bitmap bitmap = new Bitmap(VectorImage.Width, VectorImage.Height);
+			Graphics gph = Graphics.FromImage(bitmap);
+			VectorImage.DrawToGraphics(gph, 0, 0);
+			// Saved as JPEG at the image's current size.
+			bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Jpeg);
+		}
+
+		public virtual void SaveRtfImage(int w, string path)
+		{
+		}
+
+		/// <summary>
+		/// Requires Table to be set. The table's layout decides both the next free rectangle and
+		/// whether another page is needed.
+		/// </summary>
+		ArrayList GetPrintTableCommands(Graphics g, ReportPageInfo pageInfo, RectangleF rect, int displaydpi, out RectangleF nextRect, out bool hasMorePages)
+		{
+			ArrayList drawcommands = new ArrayList();
+
+			nextRect = rect;
+			hasMorePages = false;
+
+			RectangleF reportTableNextRect;
+			drawcommands.AddRange(this.Table.GetDrawCommands(g, pageInfo, rect, displaydpi, out reportTableNextRect, out hasMorePages));
+			nextRect = reportTableNextRect;
+
+			return drawcommands;
+		}
+
+		/// <summary>
+		/// The base version emits nothing and never asks for another page. Subclasses may override
+		/// it to lay out Rtf.
+		/// </summary>
+		protected virtual ArrayList GetPrintRtfCommands(Graphics g, ReportPageInfo pageInfo, RectangleF rect, int displaydpi, out RectangleF nextRect, out bool hasMorePages)
+		{
+			ArrayList drawcommands = new ArrayList();
+
+			nextRect = rect;
+			hasMorePages = false;
+
+			return drawcommands;
+		}
+
+		bool ThumbnailCallback()
+		{
+			return false;
+		}
+
+		/// <summary>
+		/// Clears the print position here and in any nested group or table.
+		/// </summary>
+		internal void ResetStates()
+		{
+			this.lastPrintChar = 0;
+
+			if (this.Group != null)
+			{
+				this.Group.ResetStates();
+			}
+			if (this.Table != null)
+			{
+				this.Table.ResetStates();
+			}
+		}
+
+		/// <summary>
+		/// Snapshot of the print position, including the nested group and table, so drawing can
+		/// restart from this point. Parts this cell lacks stay null.
+		/// </summary>
+		internal ReportCellStates SaveStates()
+		{
+			ReportCellStates rcs = new ReportCellStates();
+			rcs.LastPrintChar = this.lastPrintChar;
+
+			if (Group != null)
+			{	
+				rcs.GroupState = this.Group.SaveStates();
+			}
+			if (Table != null)
+			{
+				rcs.TableState = this.Table.SaveStates();
+			}
+
+			return rcs;
+		}
+
+		/// <summary>
+		/// Sub-states are restored only where both this cell and the snapshot have them.
+		/// </summary>
+		internal void LoadStates(ReportCellStates s)
+		{
+			this.lastPrintChar = s.LastPrintChar;
+
+			if (this.Group != null && s.GroupState != null)
+			{	
+				this.Group.LoadStates(s.GroupState);
+			}
+			if (this.Table != null && s.TableState != null)
+			{
+				this.Table.LoadStates(s.TableState);
+			}
+		}
+
+		/// <summary>
+		/// Adds this cell's row before any nested table or group writes its own rows. The returned
+		/// ID is what the parent stores.
+		/// </summary>
+		internal int SaveToDataSet(ReportData ds, int rowId)
+		{
+			ReportData.CellRow row = ds.Cell.NewCellRow();
+			ds.Cell.Rows.Add(row);
+			row.RowID = rowId;
+			row.BackgroundColor = this.BackgroundColor.ToArgb();
+			row.ExtendBackgroundColorToBottom = this.ExtendBackgroundColorToBottom;
+
+			row.LeftBorderWidth = this.LeftBorderWidth;
+			row.RightBorderWidth = this.RightBorderWidth;
+			row.TopBorderWidth = this.TopBorderWidth;
+			row.BottomBorderWidth = this.BottomBorderWidth;
+			row.LeftBorderColor = this.LeftBorderColor.ToArgb();
+			row.RightBorderColor = this.RightBorderColor.ToArgb();
+			row.TopBorderColor = this.TopBorderColor.ToArgb();
+			row.BottomBorderColor = this.BottomBorderColor.ToArgb();
+			row.ExtendBordersToBottom = this.ExtendBordersToBottom;
+			row.ExtendBordersToRight = this.ExtendBordersToRight;
+
+			row.LeftMargin = this.LeftMargin;
+			row.RightMargin = this.RightMargin;
+			row.TopMargin = this.TopMargin;
+			row.BottomMargin = this.BottomMargin;
+				
+			row.Rtf = this.Rtf;
+			row.Text = this.Text;
+			// Must stay readable by Lib.ParseFont in the loading constructor.
+			row.Font = this.Font.ToString();
+			row.FontStyle = (int) this.Font.Style;
+			row.TextColor = this.TextColor.ToArgb();
+
+			row.Format_Alignment = (int) this.Format.Alignment;
+			row.Format_FormatFlags = (int) this.Format.FormatFlags;
+			row.Format_LineAlignment = (int) this.Format.LineAlignment;
+			row.Format_Trimming = (int) this.Format.Trimming;
+
+			row.ImageSizeMode = (int) this.ImageSizeMode;
+			row.WidthSizeMode = (int) this.WidthSizeMode;
+			row.Width = this.Width;
+			row.AutoPageBreak = this.AutoPageBreak;
+			row.ForceNewPage = this.ForceNewPage;
+				
+			if (this.Image != null)
+			{
+				row.Image = Lib.GetPictureBytes(this.Image);
+			}
+			if (this.VectorImage != null)
+			{
+				DataSet dsChart = this.VectorImage.SaveToDataSet();
+				MemoryStream ms = new MemoryStream();
+				// Written as XML so the loader can hand the bytes to ChartLib.GetChartFromDataSet.
+				dsChart.WriteXml(ms);
+				row.VectorImage = ms.ToArray();
+			}
+			if (this.Table != null)
+			{
+				row.TableID = this.Table.SaveToDataSet(ds);
+			}
+			if (this.Group != null)
+			{
+				row.GroupID = this.Group.SaveToDataSet(ds);
+			}
+
+			return row.ID;
+		}
+	}
+
+	/// <summary>
+	/// Print position of one cell and its nested group and table, used to redraw from a saved
+	/// point.
+	/// </summary>
+	class ReportCellStates
+	{
+		internal ReportGroupStates GroupState;
+		internal ReportTableStates TableState;
+		internal int LastPrintChar = 0;
+	}
+}
