@@ -1,4 +1,5 @@
 using System.Drawing;
+using WelvaRa.GdiReport;
 
 namespace Pelvafen.GdiReport {
 	internal class DrawTextCommand : DrawCommand {

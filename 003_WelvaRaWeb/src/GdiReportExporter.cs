@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
@@ -218,7 +219,7 @@ namespace WelvaRa.Web
           n = random.Next(99999999);
         }
         string fn = n.ToString();
-        rptCell.Image.Save(imgAbsPath + "\\" + fn + ".jpg",
+        rptCell.Image.Save(Path.Combine(imgAbsPath, fn + ".jpg"),
           ImageFormat.Jpeg);
         // The picture is drawn inside the padding and side borders. Example: cell width 200 with
         // margins 5 and 5 and borders 1 and 1 gives width 188.
@@ -237,7 +238,7 @@ namespace WelvaRa.Web
         string fn = n.ToString();
         // No extension is added here and the page points at the bare name, so the saved file name
         // must match what is written into the src attribute.
-        rptCell.SaveVectorImage(w, imgAbsPath + "\\" + fn);
+        rptCell.SaveVectorImage(w, Path.Combine(imgAbsPath, fn));
         cell.Text = "<img src=\"" + imgVirPath + fn + "\">";
       }
       else if (rptCell.Text != "")
@@ -365,7 +366,7 @@ namespace WelvaRa.Web
         {
           sumBXW += cell.Width;
         }
-        else if (cell.WidthSizeMode == ReportCellSizeMode.Point)
+        else if (cell.WidthSizeMode == ReportCellSizeMode.Absolute)
         {
           avlW -= cell.Width;
           avlW = Math.Max(0, avlW);

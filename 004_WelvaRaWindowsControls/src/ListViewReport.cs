@@ -69,8 +69,8 @@ namespace WelvaRa.Windows.Controls
 			rcel22.Text = "Printed On : " + DateTime.Now.ToString("dd MMM yyyy (ddd) hh:mm tt");
 			rcel22.BottomMargin = 10;
 			rcel22.Width = 250;
-			// The time cell is sized relative to the criteria cell beside it.
-			rcel22.WidthSizeMode = WelvaRa.GdiReport.ReportCellSizeMode.Relative;
+			// The time cell has a fixed width; the criteria cell beside it takes the rest.
+			rcel22.WidthSizeMode = WelvaRa.GdiReport.ReportCellSizeMode.Absolute;
 			rcel22.Format.Alignment = StringAlignment.Far;
 			rcel22.SetBorders(0);
 

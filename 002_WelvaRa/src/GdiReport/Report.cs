@@ -1,3 +1,5 @@
+using System;
+using System.Collections;
 using System.Drawing;
 using System.Drawing.Printing;
 using WelvaRa.Drawings;
@@ -140,6 +142,84 @@ namespace WelvaRa.GdiReport
 		public bool DrawToGraphics(Graphics gph, ReportPageInfo pageInfo)
 		{
 			return DrawToGraphics(gph, pageInfo, 100);
+		}
+
+		/// <summary>
+		/// Prints the next page: the paper, the page header at the top of the margins, the page
+		/// footer and page number at their bottom and as much content as fits between. Returns
+		/// true while the content has more pages.
+		/// </summary>
+		public bool DrawToGraphics(Graphics gph, ReportPageInfo pageInfo, int displaydpi)
+		{
+			ArrayList drawcommands = new ArrayList();
+			RectangleF bounds = pageInfo.MarginBounds;
+			DrawColorCommand paper = new DrawColorCommand();
+			paper.Rectangle = new RectangleF(new PointF(0, 0), pageInfo.PageSize);
+			paper.Color = pageInfo.PaperColor;
+			drawcommands.Add(paper);
+			if (Lib.Demo)
+			{
+				DrawTextCommand sample = new DrawTextCommand();
+				sample.Text = "S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  ";
+				sample.Font = new Font("Tahoma", 80, GraphicsUnit.Pixel);
+				sample.Color = Color.LightGray;
+				sample.Format = new StringFormat();
+				sample.Format.Alignment = StringAlignment.Center;
+				sample.Rectangle = paper.Rectangle;
+				drawcommands.Add(sample);
+			}
+
+			ReportCell pageNumber = new ReportCell();
+			pageNumber.Text = "Page " + this.currentPage;
+			pageNumber.Format.Alignment = this.PageNumberAlignment;
+			float headerHeight, footerHeight, numberHeight = 0, contentHeight;
+			bool hasMorePages, cellHasPages;
+			// Footer and page number are measured first, so that the content gets the room left.
+			if (this.InsertPageNumber)
+			{
+				GetPageCellCommands(pageNumber, gph, pageInfo, bounds, displaydpi, out numberHeight, out cellHasPages);
+				pageNumber.ResetStates();
+			}
+			GetPageCellCommands(this.PageFooter, gph, pageInfo, bounds, displaydpi, out footerHeight, out cellHasPages);
+			this.PageFooter.ResetStates();
+
+			drawcommands.AddRange(GetPageCellCommands(this.PageHeader, gph, pageInfo, bounds, displaydpi, out headerHeight, out cellHasPages));
+			this.PageHeader.ResetStates();
+			RectangleF rect = new RectangleF(bounds.X, bounds.Y + headerHeight, bounds.Width,
+				Math.Max(0, bounds.Height - headerHeight - footerHeight - numberHeight));
+			drawcommands.AddRange(GetPageCellCommands(this.Content, gph, pageInfo, rect, displaydpi, out contentHeight, out hasMorePages));
+			rect = new RectangleF(bounds.X, rect.Bottom, bounds.Width, footerHeight);
+			drawcommands.AddRange(GetPageCellCommands(this.PageFooter, gph, pageInfo, rect, displaydpi, out footerHeight, out cellHasPages));
+			this.PageFooter.ResetStates();
+			if (this.InsertPageNumber)
+			{
+				rect = new RectangleF(bounds.X, rect.Bottom, bounds.Width, numberHeight);
+				drawcommands.AddRange(GetPageCellCommands(pageNumber, gph, pageInfo, rect, displaydpi, out numberHeight, out cellHasPages));
+			}
+
+			this.pagePrinted++;
+			this.currentPage++;
+			foreach (DrawCommand command in drawcommands)
+			{
+				if (!command.Cancel)
+					command.Execute(gph);
+			}
+			return hasMorePages;
+		}
+
+		/// <summary>
+		/// Lays a cell out in rect as at the top of a page of rect's height, so it prints even where
+		/// it does not fit.
+		/// </summary>
+		ArrayList GetPageCellCommands(ReportCell cell, Graphics gph, ReportPageInfo pageInfo, RectangleF rect, int displaydpi, out float height, out bool hasMorePages)
+		{
+			float bkMaxH = pageInfo.MaxAvailableHeight;
+			pageInfo.MaxAvailableHeight = rect.Height;
+			RectangleF nextRect;
+			ArrayList drawcommands = cell.GetDrawCommands(gph, pageInfo, rect, displaydpi, out nextRect, out hasMorePages);
+			pageInfo.MaxAvailableHeight = bkMaxH;
+			height = rect.Height - nextRect.Height;
+			return drawcommands;
 		}
 
 		/// <summary>

@@ -40,7 +40,7 @@ namespace WelvaRa.GdiReport
 
 		
 		// properties relating to output of the cell to document
-		internal string Name = "";
+		public string Name = "";
 
 		public string Rtf = ""; 
 		public string Text = "";
@@ -553,6 +553,220 @@ namespace WelvaRa.GdiReport
 			return drawcommands;
 		}
 
+		/// <summary>
+		/// Lays the cell out from the top of rect: background, content, then borders. nextRect is
+		/// what is left of rect below the cell; hasMorePages means the content goes on from here at
+		/// the next call, on the next page.
+		/// </summary>
+		internal ArrayList GetDrawCommands(Graphics g, ReportPageInfo pageInfo, RectangleF rect, int displaydpi, out RectangleF nextRect, out bool hasMorePages)
+		{
+			return GetDrawCommands(g, pageInfo, rect, displaydpi, 0, out nextRect, out hasMorePages);
+		}
+
+		/// <summary>
+		/// rowHeight is the height of the row the cell stands in: a background or borders that
+		/// extend to the bottom are drawn that tall.
+		/// </summary>
+		internal ArrayList GetDrawCommands(Graphics g, ReportPageInfo pageInfo, RectangleF rect, int displaydpi, float rowHeight, out RectangleF nextRect, out bool hasMorePages)
+		{
+			ArrayList drawcommands = new ArrayList();
+			nextRect = rect;
+			hasMorePages = false;
+			// A cell printed to its end keeps -1 as its position until ResetStates.
+			if (this.lastPrintChar < 0)
+				return drawcommands;
+
+			// Anything already on this page leaves less than the page's whole height.
+			bool atTop = rect.Height >= pageInfo.MaxAvailableHeight;
+			if (this.ForceNewPage && !atTop)
+			{
+				hasMorePages = true;
+				return drawcommands;
+			}
+
+			float top = this.TopBorderWidth + this.TopMargin;
+			float bottom = this.BottomMargin + this.BottomBorderWidth;
+			RectangleF contentRect = new RectangleF(rect.X + this.LeftBorderWidth + this.LeftMargin, rect.Y + top,
+				Math.Max(0, rect.Width - this.LeftBorderWidth - this.LeftMargin - this.RightMargin - this.RightBorderWidth),
+				Math.Max(0, rect.Height - top - bottom));
+
+			ReportCellStates states = this.SaveStates();
+			float bkMaxH = pageInfo.MaxAvailableHeight;
+			// Nested content sees the page less this cell's borders and margins.
+			pageInfo.MaxAvailableHeight -= rect.Height - contentRect.Height;
+			RectangleF contentNext;
+			ArrayList content = GetContentCommands(g, pageInfo, contentRect, displaydpi, atTop, out contentNext, out hasMorePages);
+			pageInfo.MaxAvailableHeight = bkMaxH;
+			float height = contentRect.Height - contentNext.Height + top + bottom;
+
+			// Below other content, a cell that shows nothing of itself yet, or one that must stay
+			// whole, moves to the next page.
+			if (hasMorePages && !atTop && (contentNext.Height >= contentRect.Height || !this.AutoPageBreak))
+			{
+				this.LoadStates(states);
+				return drawcommands;
+			}
+			if (!hasMorePages)
+				this.lastPrintChar = -1;
+
+			RectangleF box = new RectangleF(rect.X, rect.Y, rect.Width, this.ExtendBackgroundColorToBottom ? Math.Max(height, rowHeight) : height);
+			if (this.BackgroundColor.A > 0)
+			{
+				DrawColorCommand background = new DrawColorCommand();
+				background.Rectangle = box;
+				background.Color = this.BackgroundColor;
+				drawcommands.Add(background);
+			}
+			drawcommands.AddRange(content);
+
+			box.Height = this.ExtendBordersToBottom ? Math.Max(height, rowHeight) : height;
+			AddBorder(drawcommands, this.LeftBorderWidth, this.LeftBorderColor, box.X + this.LeftBorderWidth / 2, box.Y, box.X + this.LeftBorderWidth / 2, box.Bottom);
+			AddBorder(drawcommands, this.RightBorderWidth, this.RightBorderColor, box.Right - this.RightBorderWidth / 2, box.Y, box.Right - this.RightBorderWidth / 2, box.Bottom);
+			AddBorder(drawcommands, this.TopBorderWidth, this.TopBorderColor, box.X, box.Y + this.TopBorderWidth / 2, box.Right, box.Y + this.TopBorderWidth / 2);
+			AddBorder(drawcommands, this.BottomBorderWidth, this.BottomBorderColor, box.X, box.Bottom - this.BottomBorderWidth / 2, box.Right, box.Bottom - this.BottomBorderWidth / 2);
+
+			nextRect = new RectangleF(rect.X, rect.Y + height, rect.Width, Math.Max(0, rect.Height - height));
+			return drawcommands;
+		}
+
+		static void AddBorder(ArrayList drawcommands, float width, Color color, float x1, float y1, float x2, float y2)
+		{
+			if (width > 0)
+			{
+				DrawLineCommand line = new DrawLineCommand();
+				line.Width = width;
+				line.Color = color;
+				line.Point1 = new PointF(x1, y1);
+				line.Point2 = new PointF(x2, y2);
+				drawcommands.Add(line);
+			}
+		}
+
+		/// <summary>
+		/// Only the first content present is printed, in the order the web exporter uses.
+		/// </summary>
+		ArrayList GetContentCommands(Graphics g, ReportPageInfo pageInfo, RectangleF rect, int displaydpi, bool atTop, out RectangleF nextRect, out bool hasMorePages)
+		{
+			if (this.Group != null)
+				return this.Group.GetDrawCommands(g, pageInfo, rect, displaydpi, out nextRect, out hasMorePages);
+			if (this.Table != null)
+				return GetPrintTableCommands(g, pageInfo, rect, displaydpi, out nextRect, out hasMorePages);
+			if (this.Image != null || this.VectorImage != null)
+				return GetPrintImageCommands(rect, displaydpi, atTop, out nextRect, out hasMorePages);
+			if (this.Rtf != "")
+				return GetPrintRtfCommands(g, pageInfo, rect, displaydpi, out nextRect, out hasMorePages);
+			return GetPrintTextCommands(g, rect, atTop, out nextRect, out hasMorePages);
+		}
+
+		/// <summary>
+		/// Pictures are not split: one that does not fit below other content waits for the next
+		/// page, and a bitmap taller than a whole page is cut at its bottom.
+		/// </summary>
+		ArrayList GetPrintImageCommands(RectangleF rect, int displaydpi, bool atTop, out RectangleF nextRect, out bool hasMorePages)
+		{
+			ArrayList drawcommands = new ArrayList();
+			nextRect = rect;
+			hasMorePages = false;
+
+			Image image = this.Image;
+			SizeF size;
+			if (image == null)
+			{
+				if (ImageSizeMode == ReportCellImageSizeMode.BestFit)
+				{
+					float ratio = rect.Width / this.VectorImage.Width;
+					VectorImage.Width = (int) Math.Floor(VectorImage.Width * ratio);
+					VectorImage.Height = (int) Math.Floor(VectorImage.Height * ratio);
+				}
+				size = new SizeF(VectorImage.Width, VectorImage.Height);
+			}
+			else if (ImageSizeMode == ReportCellImageSizeMode.BestFit)
+			{
+				size = new SizeF(rect.Width, image.Height * rect.Width / image.Width);
+				image = image.GetThumbnailImage(Math.Max(1, (int) Math.Round(size.Width)), Math.Max(1, (int) Math.Round(size.Height)),
+					new Image.GetThumbnailImageAbort(ThumbnailCallback), IntPtr.Zero);
+			}
+			else
+			{
+				// Pixels at the display resolution become hundredths of an inch.
+				size = new SizeF(image.Width * 100f / displaydpi, image.Height * 100f / displaydpi);
+			}
+
+			if (size.Height > rect.Height && !atTop)
+			{
+				hasMorePages = true;
+				return drawcommands;
+			}
+			float height = size.Height;
+			if (image == null)
+			{
+				DrawVectorImageCommand command = new DrawVectorImageCommand();
+				command.VectorImage = this.VectorImage;
+				command.Point = rect.Location;
+				drawcommands.Add(command);
+			}
+			else
+			{
+				height = Math.Min(height, rect.Height);
+				DrawImageCommand command = new DrawImageCommand();
+				command.Image = image;
+				command.DestRectangle = new RectangleF(rect.X, rect.Y, size.Width, height);
+				command.SrcRectangle = new RectangleF(0, 0, image.Width, image.Height * height / size.Height);
+				drawcommands.Add(command);
+			}
+			nextRect = new RectangleF(rect.X, rect.Y + height, rect.Width, rect.Height - height);
+			return drawcommands;
+		}
+
+		/// <summary>
+		/// Prints the whole lines of Text from lastPrintChar that fit in rect and moves
+		/// lastPrintChar past them.
+		/// </summary>
+		ArrayList GetPrintTextCommands(Graphics g, RectangleF rect, bool atTop, out RectangleF nextRect, out bool hasMorePages)
+		{
+			ArrayList drawcommands = new ArrayList();
+			nextRect = rect;
+			hasMorePages = false;
+			if (this.Text == null || this.lastPrintChar >= this.Text.Length)
+				return drawcommands;
+
+			string rest = this.Text.Substring(this.lastPrintChar);
+			// A line cut at the bottom of rect is not counted, so it starts the next page.
+			StringFormat format = new StringFormat(this.Format);
+			format.FormatFlags |= StringFormatFlags.LineLimit;
+			int fitted = 0, lines;
+			SizeF size = new SizeF();
+			// A layout height of 0 would mean no limit at all.
+			if (rect.Height > 0)
+				size = g.MeasureString(rest, this.Font, rect.Size, format, out fitted, out lines);
+			if (fitted == 0 && atTop)
+			{
+				// Not one line fits on an otherwise empty page: it is printed all the same, so
+				// that printing goes on.
+				size = g.MeasureString(rest, this.Font, new SizeF(rect.Width, rect.Height + this.Font.GetHeight(g)), format, out fitted, out lines);
+				if (fitted == 0)
+					fitted = rest.Length;
+			}
+			if (fitted == 0)
+			{
+				hasMorePages = true;
+				return drawcommands;
+			}
+
+			DrawTextCommand command = new DrawTextCommand();
+			command.Text = rest.Substring(0, fitted);
+			command.Font = this.Font;
+			command.Color = this.TextColor;
+			command.Format = this.Format;
+			command.Rectangle = new RectangleF(rect.X, rect.Y, rect.Width, size.Height);
+			drawcommands.Add(command);
+
+			this.lastPrintChar += fitted;
+			hasMorePages = this.lastPrintChar < this.Text.Length;
+			nextRect = new RectangleF(rect.X, rect.Y + size.Height, rect.Width, rect.Height - size.Height);
+			return drawcommands;
+		}
+
 		bool ThumbnailCallback()
 		{
 			return false;
@@ -693,5 +907,70 @@ namespace WelvaRa.GdiReport
 		internal ReportGroupStates GroupState;
 		internal ReportTableStates TableState;
 		internal int LastPrintChar = 0;
+	}
+
+	public class ReportCellCollection : CollectionBase
+	{
+		public ReportCell this[int index]
+		{
+			get { return ((ReportCell)(base[index])); }
+			set { base[index] = value; }
+		}
+
+		/// <summary>
+		/// Adding the same cell twice leaves the collection unchanged and returns Count instead
+		/// of an index.
+		/// </summary>
+		public int Add(ReportCell x)
+		{
+			if (!(Contains(x)))
+				return (base.Add(x));
+			else
+				return Count;
+		}
+
+		/// <summary>
+		/// Compares references, not contents.
+		/// </summary>
+		public bool Contains(ReportCell x)
+		{
+			foreach (ReportCell item in this)
+				if (item == x)
+					return (true);
+
+			return (false);
+		}
+
+		public int IndexOf(ReportCell x)
+		{
+			return (base.IndexOf(x));
+		}
+
+		public void Insert(int index, ReportCell x)
+		{
+			base.Insert(index, x);
+		}
+
+		public void Remove(ReportCell x)
+		{
+			base.Remove(x);
+		}
+
+		public ReportCellEnumerator GetEnumerator()
+		{
+			return (new ReportCellEnumerator(this));
+		}
+	}
+
+	public class ReportCellEnumerator : EnumeratorBase
+	{
+		public ReportCellEnumerator(ReportCellCollection col) : base(col)
+		{
+		}
+
+		public ReportCell Current
+		{
+			get { return ((ReportCell)(base.Current)); }
+		}
 	}
 }

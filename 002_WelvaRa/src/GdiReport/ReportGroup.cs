@@ -238,8 +238,8 @@ namespace WelvaRa.GdiReport
 				// footer draw from skipping content.
 				this.Footer.ResetStates();
 
-				// Shrinks rect to the footer height, e.g. rect height 500 and footer height 40
-				// gives diff 460 and a rect height of 40.
+				// Takes the footer height off rect, e.g. rect height 500 and footer height 40
+				// gives diff 40 and a rect height of 460.
 				float diff = rect.Height - cellSize.Height;
 				rect.Height -= diff;
 

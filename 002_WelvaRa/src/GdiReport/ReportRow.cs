@@ -2,6 +2,7 @@ namespace WelvaRa.GdiReport
 {
 	using System;
 	using System.Collections;
+	using System.Drawing;
 	using System.Data;
 
 	/// <summary>
@@ -34,6 +35,103 @@ namespace WelvaRa.GdiReport
 				for (int i = 0; i < cr.Length; i++)
 					Cells.Add(new ReportCell(ds, cr[i].ID));
 			}
+		}
+
+		/// <summary>
+		/// Lays the cells out side by side from the top of rect; the row is as tall as its tallest
+		/// cell. hasMorePages means some cell goes on at the next call, on the next page.
+		/// </summary>
+		internal ArrayList GetDrawCommands(Graphics g, ReportPageInfo pageInfo, RectangleF rect, int displaydpi, out RectangleF nextRect, out bool hasMorePages)
+		{
+			ArrayList arr = new ArrayList();
+			nextRect = rect;
+			hasMorePages = false;
+			if (Printed)
+				return arr;
+
+			float[] widths = GetCellWidths(rect.Width);
+			float[] heights = new float[Cells.Count];
+			ReportRowStates states = SaveStates();
+			arr = GetCellCommands(g, pageInfo, rect, displaydpi, widths, heights, 0, out hasMorePages);
+			float height = 0;
+			foreach (float h in heights)
+				height = Math.Max(height, h);
+
+			// Below other content, a row that must stay whole and does not fit moves to the next
+			// page.
+			if (hasMorePages && !AutoPageBreak && rect.Height < pageInfo.MaxAvailableHeight)
+			{
+				LoadStates(states);
+				return new ArrayList();
+			}
+			// A cell shorter than the row is laid out again, with its background and borders
+			// stretched to the row's bottom.
+			for (int i = 0; i < Cells.Count; i++)
+			{
+				if (heights[i] < height && (Cells[i].ExtendBordersToBottom || Cells[i].ExtendBackgroundColorToBottom))
+				{
+					LoadStates(states);
+					arr = GetCellCommands(g, pageInfo, rect, displaydpi, widths, heights, height, out hasMorePages);
+					break;
+				}
+			}
+			Printed = !hasMorePages;
+			nextRect = new RectangleF(rect.X, rect.Y + height, rect.Width, Math.Max(0, rect.Height - height));
+			return arr;
+		}
+
+		ArrayList GetCellCommands(Graphics g, ReportPageInfo pageInfo, RectangleF rect, int displaydpi, float[] widths, float[] heights, float rowHeight, out bool hasMorePages)
+		{
+			ArrayList arr = new ArrayList();
+			hasMorePages = false;
+			float x = rect.X;
+			for (int i = 0; i < Cells.Count; i++)
+			{
+				RectangleF cellNext;
+				bool cellHasPages;
+				arr.AddRange(Cells[i].GetDrawCommands(g, pageInfo, new RectangleF(x, rect.Y, widths[i], rect.Height), displaydpi, rowHeight, out cellNext, out cellHasPages));
+				heights[i] = rect.Height - cellNext.Height;
+				hasMorePages |= cellHasPages;
+				x += widths[i];
+			}
+			return arr;
+		}
+
+		/// <summary>
+		/// Absolute cells take their Width; Percentage cells share what is left, never below 0, in
+		/// proportion to their Width. A cell that extends its borders to the right takes the room
+		/// the cells leave.
+		/// </summary>
+		float[] GetCellWidths(float width)
+		{
+			float avlW = width;
+			float sumW = 0;
+			foreach (ReportCell cell in Cells)
+			{
+				if (cell.WidthSizeMode == ReportCellSizeMode.Percentage)
+					sumW += cell.Width;
+				else
+					avlW = Math.Max(0, avlW - cell.Width);
+			}
+			float[] widths = new float[Cells.Count];
+			float left = width;
+			for (int i = 0; i < Cells.Count; i++)
+			{
+				if (Cells[i].WidthSizeMode == ReportCellSizeMode.Percentage)
+					widths[i] = sumW > 0 ? avlW * Cells[i].Width / sumW : 0;
+				else
+					widths[i] = Cells[i].Width;
+				left -= widths[i];
+			}
+			for (int i = 0; i < Cells.Count && left > 0; i++)
+			{
+				if (Cells[i].ExtendBordersToRight)
+				{
+					widths[i] += left;
+					left = 0;
+				}
+			}
+			return widths;
 		}
 
 		internal void ResetStates()
