@@ -64,11 +64,14 @@ namespace WelvaRa.GdiReport
 				LoadStates(states);
 				return new ArrayList();
 			}
-			// A cell shorter than the row is laid out again, with its background and borders
-			// stretched to the row's bottom.
+			// A cell shorter than the row whose background or side and bottom borders show is laid
+			// out again, with them stretched to the row's bottom.
 			for (int i = 0; i < Cells.Count; i++)
 			{
-				if (heights[i] < height && (Cells[i].ExtendBordersToBottom || Cells[i].ExtendBackgroundColorToBottom))
+				ReportCell cell = Cells[i];
+				bool borders = cell.ExtendBordersToBottom && cell.LeftBorderWidth + cell.RightBorderWidth + cell.BottomBorderWidth > 0;
+				bool background = cell.ExtendBackgroundColorToBottom && cell.BackgroundColor.A > 0;
+				if (heights[i] < height && (borders || background))
 				{
 					LoadStates(states);
 					arr = GetCellCommands(g, pageInfo, rect, displaydpi, widths, heights, height, out hasMorePages);
