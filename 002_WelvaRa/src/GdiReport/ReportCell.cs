@@ -503,11 +503,7 @@ namespace WelvaRa.GdiReport
 			if (ImageSizeMode == ReportCellImageSizeMode.BestFit)
 			{
 				// adapt the size of the image to fit
-				float ratio = (float) ((w - (Math.Ceiling(this.LeftMargin + this.RightMargin + this.LeftBorderWidth + this.RightBorderWidth))) / this.VectorImage.Width);
-				// The new size is written back into VectorImage. A 956 by 400 image at ratio 0.5
-				// becomes 478 by 200.
-				VectorImage.Width = (int) Math.Floor(VectorImage.Width * ratio);
-				VectorImage.Height = (int) Math.Floor(VectorImage.Height * ratio);
+				FitVectorImage(w - (Math.Ceiling(this.LeftMargin + this.RightMargin + this.LeftBorderWidth + this.RightBorderWidth)));
 			}
 
 			Bitmap bitmap = new Bitmap(VectorImage.Width, VectorImage.Height);
@@ -515,6 +511,15 @@ namespace WelvaRa.GdiReport
 			VectorImage.DrawToGraphics(gph, 0, 0);
 			// Saved as JPEG at the image's current size.
 			bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Jpeg);
+		}
+
+		// The new size is written back into VectorImage. A 956 by 400 image fitted to width 478
+		// becomes 478 by 200.
+		void FitVectorImage(double width)
+		{
+			float ratio = (float) (width / this.VectorImage.Width);
+			VectorImage.Width = (int) Math.Floor(VectorImage.Width * ratio);
+			VectorImage.Height = (int) Math.Floor(VectorImage.Height * ratio);
 		}
 
 		public virtual void SaveRtfImage(int w, string path)
@@ -673,11 +678,7 @@ namespace WelvaRa.GdiReport
 			if (image == null)
 			{
 				if (ImageSizeMode == ReportCellImageSizeMode.BestFit)
-				{
-					float ratio = rect.Width / this.VectorImage.Width;
-					VectorImage.Width = (int) Math.Floor(VectorImage.Width * ratio);
-					VectorImage.Height = (int) Math.Floor(VectorImage.Height * ratio);
-				}
+					FitVectorImage(rect.Width);
 				size = new SizeF(VectorImage.Width, VectorImage.Height);
 			}
 			else if (ImageSizeMode == ReportCellImageSizeMode.BestFit)
