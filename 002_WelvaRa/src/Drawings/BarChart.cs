@@ -212,6 +212,9 @@ namespace WelvaRa.Drawings
 			}
 			ChartMin = Lib.RoundToNearest(ChartMin, YAxisLabelScale, "floor");
 			ChartMax = Lib.RoundToNearest(ChartMax, YAxisLabelScale, "ceil");
+			// With no items or only zero values the range is empty, so it is given one step.
+			if (ChartMax == ChartMin)
+				ChartMax += YAxisLabelScale;
 
 			// Chart values per pixel, so dividing a value by this gives its height in pixels.
 			float valPerPixel = (float)(ChartMax - ChartMin) / (float)rc.Height;
@@ -282,6 +285,7 @@ namespace WelvaRa.Drawings
 			{
 				bool firstBar = true;
 				int prevVal = 0;
+				int runTotal = 0;
 				int halfX = x + barWidth / 2;
 				foreach (BarChartBar bar in Bars)
 				{
@@ -291,9 +295,10 @@ namespace WelvaRa.Drawings
 						// A stacked value with a different sign from the previous one moves to its
 						// own column, which matches the extra slot counted above.
 						if ((prevVal > 0) != (val > 0)) { x += barWidth; }
-						// This is the top of the stacked piece, measured from the zero line. Only
-						// positive values raise it.
-						int height = (int)(((val > 0 ? val : 0) + prevVal) / valPerPixel);
+						// This is the top of the stacked piece, measured from the zero line: the
+						// run total so far, raised by the value only when it is positive.
+						int height = (int)(((val > 0 ? val : 0) + runTotal) / valPerPixel);
+						runTotal += val;
 						// In this branch `width` holds the vertical size of the stacked piece in
 						// pixels, not a horizontal width.
 						int width = (int)Math.Abs(val / valPerPixel);
@@ -321,6 +326,7 @@ namespace WelvaRa.Drawings
 					else
 					{
 						x += barWidth;
+						runTotal = val;
 						// This is the signed height in pixels. Positive bars extend up from the
 						// zero line and negative ones down from it.
 						int width = (int)(val / valPerPixel);
@@ -375,21 +381,20 @@ namespace WelvaRa.Drawings
 			{
 				BarChartData.BarChartRow bcdr = (BarChartData.BarChartRow) ds.BarChart.Rows[0];
 				Name = bcdr.Name;
-				// Width and Height go through their setters here, so values below the minimums are
-				// raised.
-				Width = bcdr.Width;
-				Height = bcdr.Height;
 				LegendWidth = bcdr.LegendWidth;
 				BorderWidth = bcdr.BorderWidth;
 				BackgroundColor = Color.FromArgb(bcdr.BackgroundColor);
 				TextColor = Color.FromArgb(bcdr.TextColor);
-				// The current font style is passed in as a fallback for parsing.
-				Font = Lib.ParseFont(bcdr.Font, Font.Style);
+				Font = Lib.ParseFont(bcdr.Font, bcdr.FontStyle);
 				YAxisLabel = bcdr.YAxisLabel;
 				XAxisLabel = bcdr.XAxisLabel;
 				YAxisLabelScale = bcdr.YAxisLabelScale;
 				YAxisLabelPadding = bcdr.YAxisLabelPadding;
 				XAxisLabelPadding = bcdr.XAxisLabelPadding;
+				// Width and Height go through their setters after the legend and paddings, so
+				// values below the minimums of the loaded settings are raised.
+				Width = bcdr.Width;
+				Height = bcdr.Height;
 				XAxisLabelVertical = bcdr.XAxisLabelVertical;
 				ShowXAxisGrid = bcdr.ShowXAxisGrid;
 				BarWidth = bcdr.BarWidth;

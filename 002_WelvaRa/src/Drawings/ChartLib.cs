@@ -7,12 +7,13 @@ using System.Xml;
 namespace WelvaRa.Drawings {
     public class ChartLib {
         public static IVectorImage GetChartFromDataSet(string fileName) {
-            var fs = File.OpenRead(fileName);
-            var bts = new byte[fs.Length];
-            fs.Read(bts, 0, bts.Length);
-            var img = GetChartFromDataSet(bts);
-            fs.Close();
-            return img;
+            using (var fs = File.OpenRead(fileName)) {
+                var bts = new byte[fs.Length];
+                fs.Read(bts, 0, bts.Length);
+                var img = GetChartFromDataSet(bts);
+                fs.Close();
+                return img;
+            }
         }
 
         /// <summary>

@@ -285,9 +285,9 @@ namespace WelvaRa.Drawings {
                         strfmt6.FormatFlags = StringFormatFlags.DirectionVertical;
                         g.DrawString(label, Font, new SolidBrush(TextColor), xc, cw.Bottom + 3, strfmt6);
                     } else {
-                        // Horizontal X labels are wrapped to the step value as a width and centred
+                        // Horizontal X labels are wrapped to the pixel width of one step and centred
                         // under the tick.
-                        var sz = g.MeasureString(label, Font, XAxisLabelScale);
+                        var sz = g.MeasureString(label, Font, (int)(XAxisLabelScale / wscale));
                         g.DrawString(label,
                             Font, new SolidBrush(TextColor),
                             new RectangleF(xc - sz.Width / 2, cw.Bottom + 3, sz.Width, sz.Height));
@@ -295,13 +295,13 @@ namespace WelvaRa.Drawings {
                     xc = cw.X + (int)((x - ymin + XAxisLabelScale) / wscale);
                 }
                 // Draws the Y axis line at X = 0 when the range crosses zero.
-                if (ymin < 0) {
+                if (ymin < 0 && xmax >= 0) {
                     g.DrawLine(new Pen(new SolidBrush(TextColor), 1),
                         new Point(cw.X + (int)(-ymin / wscale), cw.Y),
                         new Point(cw.X + (int)(-ymin / wscale), cw.Bottom));
                 }
                 // Draws the X axis line at Y = 0 when the range crosses zero.
-                if (xmin < 0) {
+                if (xmin < 0 && ymax >= 0) {
                     g.DrawLine(new Pen(new SolidBrush(TextColor), 1),
                         new Point(cw.X, cw.Bottom - (int)(-xmin / hscale)),
                         new Point(cw.Right, cw.Bottom - (int)(-xmin / hscale)));
@@ -320,8 +320,10 @@ namespace WelvaRa.Drawings {
                                 new Point(pt.X + (int)ci.LineWidth + 3, pt.Y),
                                 new Point(pt.X, pt.Y + (int)ci.LineWidth + 3)});
                     }
-                    // DrawCurve with the item's tension smooths the line through the points.
-                    g.DrawCurve(new Pen(new SolidBrush(ci.Color), ci.LineWidth), (Point[])pts.ToArray(typeof(Point)), ci.Tension);
+                    // DrawCurve with the item's tension smooths the line through the points; it needs
+                    // at least two of them.
+                    if (pts.Count > 1)
+                        g.DrawCurve(new Pen(new SolidBrush(ci.Color), ci.LineWidth), (Point[])pts.ToArray(typeof(Point)), ci.Tension);
                     if (ci.ShowValueOnChart) {
                         foreach (Point p in ci.Points) {
                             var pt = new Point(cw.X + (int)((p.X - ymin) / wscale),
@@ -362,22 +364,21 @@ namespace WelvaRa.Drawings {
                 && ds.LineChart.Rows.Count > 0) {
                 var dr = (LineChartData.LineChartRow)ds.LineChart.Rows[0];
                 Name = dr.Name;
-                // Width and Height go through their setters, so the saved size is raised to the
-                // current floor if it is smaller.
-                Width = dr.Width;
-                Height = dr.Height;
                 LegendWidth = dr.LegendWidth;
                 BorderWidth = dr.BorderWidth;
                 BackgroundColor = Color.FromArgb(dr.BackgroundColor);
                 TextColor = Color.FromArgb(dr.TextColor);
-                // Font style is taken from the current font, not from the saved FontStyle column.
-                Font = Lib.ParseFont(dr.Font, Font.Style);
+                Font = Lib.ParseFont(dr.Font, dr.FontStyle);
                 YAxisLabel = dr.YAxisLabel;
                 XAxisLabel = dr.XAxisLabel;
                 YAxisLabelScale = dr.YAxisLabelScale;
                 XAxisLabelScale = dr.XAxisLabelScale;
                 YAxisLabelPadding = dr.YAxisLabelPadding;
                 XAxisLabelPadding = dr.XAxisLabelPadding;
+                // Width and Height go through their setters after the legend and paddings, so the
+                // saved size is raised only to the floor of the loaded settings.
+                Width = dr.Width;
+                Height = dr.Height;
                 ShowXAxisGrid = dr.ShowXAxisGrid;
                 ShowYAxisGrid = dr.ShowYAxisGrid;
 

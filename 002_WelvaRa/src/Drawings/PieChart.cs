@@ -184,13 +184,13 @@ namespace WelvaRa.Drawings
                     {
                         // Angles start at -90 so the first slice begins at the top and runs
                         // clockwise.
-                        int cstart = -90;
-                        int cangle;
+                        float cstart = -90;
+                        float cangle;
                         int coffx;
                         int coffy;
                         int xoff ;
                         int yoff ;
-                        int ct;
+                        float ct;
 
                         int textpadx;
                         int textpady;
@@ -206,10 +206,7 @@ namespace WelvaRa.Drawings
                                 if (item.Value > 0 && item.Value != float.NaN)
                                 {
 
-                                    // Truncating to whole degrees can leave a small gap, for
-                                    // example three slices of 1/3 give 119 each and 357 degrees in
-                                    // all.
-                                    cangle = (int)(360.0f * item.Value);
+                                    cangle = 360.0f * item.Value;
 
                                     // ct is the mid angle of the slice, and an exploded slice
                                     // moves Offset pixels along it.
@@ -247,7 +244,7 @@ namespace WelvaRa.Drawings
                             if (item.Value > 0 && item.Value != float.NaN)
                             {
 
-                                cangle = (int)(360.0f * item.Value);
+                                cangle = 360.0f * item.Value;
 
                                 ct = cangle / 2 + cstart;
                                 coffx = 0;
@@ -345,21 +342,20 @@ namespace WelvaRa.Drawings
                 {
                     PieChartData.PieChartRow dr = (PieChartData.PieChartRow)ds.PieChart.Rows[0];
                     Name = dr.Name;
-                    // Width and Height go through their setters, so the stored values are raised
-                    // to the current floor using LegendWidth and PiePadding as they are before
-                    // those two lines run.
-                    Width = dr.Width;
-                    Height = dr.Height;
                     PiePadding = dr.PiePadding;
                     LegendWidth = dr.LegendWidth;
+                    // Width and Height go through their setters, so the stored values are raised
+                    // to the floor of the loaded LegendWidth and PiePadding.
+                    Width = dr.Width;
+                    Height = dr.Height;
                     BorderWidth = dr.BorderWidth;
                     ShadowDepth = dr.ShadowDepth;
                     ShadowColor = Color.FromArgb(dr.ShadowColor);
                     BackgroundColor = Color.FromArgb(dr.BackgroundColor);
                     TextColor = Color.FromArgb(dr.TextColor);
-                    // The font is rebuilt from the string saved by Font.ToString, using the
-                    // current style rather than the saved FontStyle column.
-                    Font = Lib.ParseFont(dr.Font, Font.Style);
+                    // The font is rebuilt from the string saved by Font.ToString and the saved
+                    // FontStyle column.
+                    Font = Lib.ParseFont(dr.Font, dr.FontStyle);
                     PieChartData.PieChartItemRow[] drs = dr.GetPieChartItemRows();
                     Items.Clear();
                     for (int i = 0; i < drs.Length; ++i)

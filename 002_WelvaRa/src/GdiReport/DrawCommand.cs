@@ -27,7 +27,8 @@ namespace WelvaRa.GdiReport
 
 		public override void Execute(Graphics g)
 		{
-			g.FillRectangle(new SolidBrush(Color), Rectangle);
+			using (SolidBrush brush = new SolidBrush(Color))
+				g.FillRectangle(brush, Rectangle);
 		}
 	}
 
@@ -53,7 +54,8 @@ namespace WelvaRa.GdiReport
 
 		override public void Execute(Graphics g) {
 			// A Width of 0 still draws, because GDI+ renders it as a line one device pixel wide.
-			g.DrawLine(new Pen(new SolidBrush(Color), Width), Point1, Point2);
+			using (Pen pen = new Pen(Color, Width))
+				g.DrawLine(pen, Point1, Point2);
 		}
 	}
 
@@ -66,7 +68,8 @@ namespace WelvaRa.GdiReport
 		public RectangleF Rectangle;
 
 		override public void Execute(Graphics g) {
-			g.DrawString(Text, Font, new SolidBrush(Color), Rectangle, Format);
+			using (SolidBrush brush = new SolidBrush(Color))
+				g.DrawString(Text, Font, brush, Rectangle, Format);
 		}
 	}
 

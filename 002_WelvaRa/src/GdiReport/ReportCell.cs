@@ -506,11 +506,13 @@ namespace WelvaRa.GdiReport
 				FitVectorImage(w - (Math.Ceiling(this.LeftMargin + this.RightMargin + this.LeftBorderWidth + this.RightBorderWidth)));
 			}
 
-			Bitmap bitmap = new Bitmap(VectorImage.Width, VectorImage.Height);
-			Graphics gph = Graphics.FromImage(bitmap);
-			VectorImage.DrawToGraphics(gph, 0, 0);
-			// Saved as JPEG at the image's current size.
-			bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Jpeg);
+			using (Bitmap bitmap = new Bitmap(VectorImage.Width, VectorImage.Height))
+			using (Graphics gph = Graphics.FromImage(bitmap))
+			{
+				VectorImage.DrawToGraphics(gph, 0, 0);
+				// Saved as JPEG at the image's current size.
+				bitmap.Save(path, System.Drawing.Imaging.ImageFormat.Jpeg);
+			}
 		}
 
 		// The new size is written back into VectorImage. A 956 by 400 image fitted to width 478
