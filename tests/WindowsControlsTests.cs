@@ -62,6 +62,7 @@ namespace WelvaRa.Tests
 				form.ClientSize = new Size(600, 400);
 				VectorImageControl control = new VectorImageControl();
 				PieChart chart = new PieChart();
+				chart.Items.Add(new PieChartItem("A", Color.FromArgb(200, 0, 0), 1f, 0));
 				control.VectorImage = chart;
 				form.Controls.Add(control);
 				form.Show();
@@ -69,6 +70,11 @@ namespace WelvaRa.Tests
 				Application.DoEvents();
 				Assert.Equal(350, chart.Width);
 				Assert.Equal(250, chart.Height);
+				Bitmap painted = new Bitmap(350, 250);
+				control.DrawToBitmap(painted, new Rectangle(0, 0, 350, 250));
+				Assert.True(ChartTests.HasColor(painted, Color.FromArgb(200, 0, 0)));
+				control.Size = new Size(0, 0);
+				control.RedrawImage();
 			}
 		}
 	}

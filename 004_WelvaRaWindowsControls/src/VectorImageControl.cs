@@ -21,6 +21,8 @@ namespace WelvaRa.Windows.Controls
 				{
 					components.Dispose();
 				}
+				if (g != null) g.Dispose();
+				if (bmp != null) bmp.Dispose();
 			}
 			base.Dispose( disposing );
 		}
@@ -55,20 +57,22 @@ namespace WelvaRa.Windows.Controls
 
 		public void RedrawImage()
 		{
-			if(VectorImage!=null)
+			// A width or height of zero, as when the form is minimized, would make the Bitmap
+			// constructor throw, so the last image is kept until the next resize.
+			if(VectorImage!=null && this.Width > 0 && this.Height > 0)
 			{
 				VectorImage.Width = this.Width;
 				VectorImage.Height = this.Height;
 
-				// A new bitmap is allocated on every redraw at the control's current size. A width
-				// or height of zero makes the Bitmap constructor throw.
+				// A new bitmap is allocated on every redraw at the control's current size, and the
+				// previous one is released.
+				if (bmp != null) bmp.Dispose();
 				bmp = new Bitmap(this.Width,this.Height);
-				Graphics g2 = System.Drawing.Graphics.FromImage(bmp);
+				using (Graphics g2 = System.Drawing.Graphics.FromImage(bmp))
+					VectorImage.DrawToGraphics(g2, 0, 0);
 
-				VectorImage.DrawToGraphics(g2, 0, 0);
-
-				// Graphics from CreateGraphics is kept and reused when painting, so the paint
-				// handler draws on that surface rather than on e.Graphics.
+				// The image is drawn at once through CreateGraphics; later paints use e.Graphics.
+				if (this.g != null) this.g.Dispose();
 				this.g = this.CreateGraphics();
 				this.g.DrawImage(bmp,0,0,this.Width,this.Height);
 			}
@@ -79,7 +83,7 @@ namespace WelvaRa.Windows.Controls
 			// Nothing is drawn until RedrawImage has run once with an image set.
 			if(this.g!=null && bmp != null)
 			{
-				g.DrawImage(bmp,0,0,this.Width, this.Height);
+				e.Graphics.DrawImage(bmp,0,0,this.Width, this.Height);
 			}
 		}
 
