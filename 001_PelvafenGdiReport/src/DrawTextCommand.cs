@@ -17,7 +17,8 @@ namespace Pelvafen.GdiReport {
 		public DrawTextCommand() {}
 
 		public override void Execute(System.Drawing.Graphics g) {
-			g.DrawString(Text, Font, new System.Drawing.SolidBrush(Color), Rectangle, Format);
+			using (System.Drawing.SolidBrush brush = new System.Drawing.SolidBrush(Color))
+				g.DrawString(Text, Font, brush, Rectangle, Format);
 		}
 	}
 }
