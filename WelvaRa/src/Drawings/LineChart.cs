@@ -153,8 +153,6 @@ namespace WelvaRa.Drawings {
             var cw = new Rectangle((int)lw.Height + YAxisLabelPadding + 3 + cr.X, cr.Y, cr.Width - (int)lw.Height - YAxisLabelPadding, cr.Height - (int)lh.Height - XAxisLabelPadding + 3);
 
             {
-                // In this block xmin and ymax bound the Y values and ymin and xmax bound the X
-                // values; the names are crossed, so read each use by what it holds.
                 var xmin = int.MaxValue;
                 var ymin = int.MaxValue;
                 var xmax = int.MinValue;
@@ -163,9 +161,9 @@ namespace WelvaRa.Drawings {
                     foreach (Point p in ci.Points) {
                         // With no items or no points these bounds stay at int.MaxValue and
                         // int.MinValue.
-                        ymin = Math.Min(ymin, p.X);
+                        xmin = Math.Min(xmin, p.X);
                         xmax = Math.Max(xmax, p.X);
-                        xmin = Math.Min(xmin, p.Y);
+                        ymin = Math.Min(ymin, p.Y);
                         ymax = Math.Max(ymax, p.Y);
                     }
                 }
@@ -173,7 +171,7 @@ namespace WelvaRa.Drawings {
                 // power of ten. Example: range 237 gives i = 100, ceiling 300, step 30. The
                 // computed step is kept in the field, so later draws reuse it.
                 if (YAxisLabelScale == 0) {
-                    var h = ymax - xmin;
+                    var h = ymax - ymin;
                     if (h == 0)
                         YAxisLabelScale = 10;
                     else {
@@ -190,7 +188,7 @@ namespace WelvaRa.Drawings {
                 }
                 // Same automatic rule for the X step, using the X range.
                 if (XAxisLabelScale == 0) {
-                    var w = xmax - ymin;
+                    var w = xmax - xmin;
                     if (w == 0)
                         XAxisLabelScale = 10;
                     else {
@@ -205,14 +203,14 @@ namespace WelvaRa.Drawings {
                 }
                 // Bounds are snapped outward to whole steps; one extra X step is added so the last
                 // point is not on the right edge.
-                xmin = Lib.RoundToNearest(xmin, YAxisLabelScale, "floor");
+                ymin = Lib.RoundToNearest(ymin, YAxisLabelScale, "floor");
                 ymax = Lib.RoundToNearest(ymax, YAxisLabelScale, "ceil");
-                ymin = Lib.RoundToNearest(ymin, XAxisLabelScale, "floor");
+                xmin = Lib.RoundToNearest(xmin, XAxisLabelScale, "floor");
                 xmax = Lib.RoundToNearest(xmax, XAxisLabelScale, "ceil") + XAxisLabelScale;
 
                 // Data units per pixel; forced to 1 when the range is empty so the divisions below
                 // stay finite.
-                var hscale = (ymax - xmin) / (float)cw.Height;
+                var hscale = (ymax - ymin) / (float)cw.Height;
                 if (hscale == 0)
                     hscale = 1;
                 var strfmt5 = new StringFormat();
@@ -224,7 +222,7 @@ namespace WelvaRa.Drawings {
                 var yc = cw.Bottom;
                 // Each tick position is computed from the next value before the loop advances, so
                 // the first tick sits on the bottom edge.
-                for (var x = xmin; x <= ymax; x += YAxisLabelScale) {
+                for (var y = ymin; y <= ymax; y += YAxisLabelScale) {
                     if (ShowXAxisGrid) {
                         g.DrawLine(new Pen(new SolidBrush(graphColor), 1),
                             new Point(cw.X, yc),
@@ -233,33 +231,33 @@ namespace WelvaRa.Drawings {
                     g.DrawLine(new Pen(new SolidBrush(TextColor), 1),
                         new Point(cw.X - 3, yc),
                         new Point(cw.X, yc));
-                    var label = x.ToString();
+                    var label = y.ToString();
                     // When a label map is given, values inside it show the mapped text and values
                     // outside it show nothing; without a map the number is shown.
-                    if (x >= 0) {
-                        if (x < YAxisLabelMap_Positive.Length)
-                            label = YAxisLabelMap_Positive[x];
+                    if (y >= 0) {
+                        if (y < YAxisLabelMap_Positive.Length)
+                            label = YAxisLabelMap_Positive[y];
                         else if (YAxisLabelMap_Positive.Length > 0)
                             label = "";
                     } else {
-                        if (-x < YAxisLabelMap_Negative.Length)
-                            label = YAxisLabelMap_Negative[-x];
+                        if (-y < YAxisLabelMap_Negative.Length)
+                            label = YAxisLabelMap_Negative[-y];
                         else if (YAxisLabelMap_Negative.Length > 0)
                             label = "";
                     }
                     g.DrawString(label,
                         Font, new SolidBrush(TextColor),
                         new RectangleF(cw.X - YAxisLabelPadding - 3, yc - FontSize.Height / 2, YAxisLabelPadding, FontSize.Height), strfmt5);
-                    yc = cw.Bottom - (int)((x - xmin + YAxisLabelScale) / hscale);
+                    yc = cw.Bottom - (int)((y - ymin + YAxisLabelScale) / hscale);
                 }
-                var wscale = (xmax - ymin) / (float)cw.Width;
+                var wscale = (xmax - xmin) / (float)cw.Width;
                 if (wscale == 0)
                     wscale = 1;
                 g.DrawLine(new Pen(new SolidBrush(TextColor), 1),
                     new Point(cw.X, cw.Bottom),
                     new Point(cw.Right, cw.Bottom));
                 var xc = cw.X;
-                for (var x = ymin; x <= xmax; x += XAxisLabelScale) {
+                for (var x = xmin; x <= xmax; x += XAxisLabelScale) {
                     if (ShowYAxisGrid) {
                         g.DrawLine(new Pen(new SolidBrush(graphColor), 1),
                             new Point(xc, cw.Y),
@@ -292,25 +290,25 @@ namespace WelvaRa.Drawings {
                             Font, new SolidBrush(TextColor),
                             new RectangleF(xc - sz.Width / 2, cw.Bottom + 3, sz.Width, sz.Height));
                     }
-                    xc = cw.X + (int)((x - ymin + XAxisLabelScale) / wscale);
+                    xc = cw.X + (int)((x - xmin + XAxisLabelScale) / wscale);
                 }
                 // Draws the Y axis line at X = 0 when the range crosses zero.
-                if (ymin < 0 && xmax >= 0) {
+                if (xmin < 0 && xmax >= 0) {
                     g.DrawLine(new Pen(new SolidBrush(TextColor), 1),
-                        new Point(cw.X + (int)(-ymin / wscale), cw.Y),
-                        new Point(cw.X + (int)(-ymin / wscale), cw.Bottom));
+                        new Point(cw.X + (int)(-xmin / wscale), cw.Y),
+                        new Point(cw.X + (int)(-xmin / wscale), cw.Bottom));
                 }
                 // Draws the X axis line at Y = 0 when the range crosses zero.
-                if (xmin < 0 && ymax >= 0) {
+                if (ymin < 0 && ymax >= 0) {
                     g.DrawLine(new Pen(new SolidBrush(TextColor), 1),
-                        new Point(cw.X, cw.Bottom - (int)(-xmin / hscale)),
-                        new Point(cw.Right, cw.Bottom - (int)(-xmin / hscale)));
+                        new Point(cw.X, cw.Bottom - (int)(-ymin / hscale)),
+                        new Point(cw.Right, cw.Bottom - (int)(-ymin / hscale)));
                 }
                 foreach (LineChartItem ci in Items) {
                     var pts = new ArrayList();
                     foreach (Point p in ci.Points) {
-                        var pt = new Point(cw.X + (int)((p.X - ymin) / wscale),
-                            cw.Bottom - (int)((p.Y - xmin) / hscale));
+                        var pt = new Point(cw.X + (int)((p.X - xmin) / wscale),
+                            cw.Bottom - (int)((p.Y - ymin) / hscale));
                         pts.Add(pt);
                         // Point markers are diamonds whose size grows with the line width.
                         if (ci.ShowPointOnChart)
@@ -326,8 +324,8 @@ namespace WelvaRa.Drawings {
                         g.DrawCurve(new Pen(new SolidBrush(ci.Color), ci.LineWidth), (Point[])pts.ToArray(typeof(Point)), ci.Tension);
                     if (ci.ShowValueOnChart) {
                         foreach (Point p in ci.Points) {
-                            var pt = new Point(cw.X + (int)((p.X - ymin) / wscale),
-                                cw.Bottom - (int)((p.Y - xmin) / hscale));
+                            var pt = new Point(cw.X + (int)((p.X - xmin) / wscale),
+                                cw.Bottom - (int)((p.Y - ymin) / hscale));
                             var xlabel = p.X.ToString();
                             // Value labels use the map text when the value falls inside it and
                             // otherwise fall back to the number, unlike the axis labels, which go
