@@ -67,9 +67,9 @@ namespace WelvaRa.Drawings
 			{
 				foreach (BarChartBar bar in Bars)
 				{
-					if (!item.Values.Contains((object)bar))
+					if (!item.Values.Contains(bar))
 					{
-						item.Values.Add((object)bar, (int)0);
+						item.Values.Add(bar, 0);
 					}
 				}
 			}
@@ -87,7 +87,7 @@ namespace WelvaRa.Drawings
 			sfc.Alignment = StringAlignment.Center;
 			// The watermark is drawn right after the background so that everything else paints
 			// over it.
-			g.DrawString("S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  ", new Font((FontFamily)(new Font("Tahoma", 80).FontFamily), (float)80.0, GraphicsUnit.Pixel), new SolidBrush(Color.LightGray), new RectangleF(locx, locy, Width, Height), sfc);
+			g.DrawString("S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  S A M P L E  O N L Y  ", new Font("Tahoma", 80, GraphicsUnit.Pixel), new SolidBrush(Color.LightGray), new RectangleF(locx, locy, Width, Height), sfc);
 
 			StringFormat sft = new StringFormat();
 			sft.Alignment = StringAlignment.Center;
@@ -152,36 +152,36 @@ namespace WelvaRa.Drawings
 
 			int ChartMin = Int32.MaxValue;
 			int ChartMax = Int32.MinValue;
-			int ringMin;
-			int ringMax;
+			int runMin;
+			int runMax;
 			// Each non-stacked bar starts a new run, and the following stacked bars add onto that
 			// run. The range must cover each run total as well as each single value. For example,
 			// values 5, stacked 7, then 3 give runs 12 and 3, so the range is 0..12.
 			foreach (BarChartItem item in Items)
 			{
-				ringMin = 0;
-				ringMax = 0;
+				runMin = 0;
+				runMax = 0;
 				foreach (BarChartBar bar in Bars)
 				{
 					if (bar.StackOnPreviousBar)
 					{
-						ringMin += (int)item.Values[bar];
-						ringMax += (int)item.Values[bar];
+						runMin += (int)item.Values[bar];
+						runMax += (int)item.Values[bar];
 					}
 					else
 					{
-						ChartMin = Math.Min(ringMin, ChartMin);
-						ChartMax = Math.Max(ringMax, ChartMax);
+						ChartMin = Math.Min(runMin, ChartMin);
+						ChartMax = Math.Max(runMax, ChartMax);
 
-						ringMin = (int)item.Values[bar];
-						ringMax = (int)item.Values[bar];
+						runMin = (int)item.Values[bar];
+						runMax = (int)item.Values[bar];
 
 					}
 				}
 				// The last run of an item has no next non-stacked bar to close it, so it is
 				// checked here.
-				ChartMin = Math.Min(ringMin, ChartMin);
-				ChartMax = Math.Max(ringMax, ChartMax);
+				ChartMin = Math.Min(runMin, ChartMin);
+				ChartMax = Math.Max(runMax, ChartMax);
 
 				foreach (BarChartBar bar in Bars)
 				{
@@ -206,9 +206,9 @@ namespace WelvaRa.Drawings
 				tenMult = 1;
 				while (ChartMax >= tenMult * 10)
 					tenMult *= 10;
-				int foo = Lib.RoundToNearest(ChartMax, tenMult, "ceil");
+				int roundedMax = Lib.RoundToNearest(ChartMax, tenMult, "ceil");
 				// The floor of 1 keeps the tick loop below from stepping by 0.
-				YAxisLabelScale = Math.Max(1, foo / 10);
+				YAxisLabelScale = Math.Max(1, roundedMax / 10);
 			}
 			ChartMin = Lib.RoundToNearest(ChartMin, YAxisLabelScale, "floor");
 			ChartMax = Lib.RoundToNearest(ChartMax, YAxisLabelScale, "ceil");
@@ -217,7 +217,7 @@ namespace WelvaRa.Drawings
 				ChartMax += YAxisLabelScale;
 
 			// Chart values per pixel, so dividing a value by this gives its height in pixels.
-			float valPerPixel = (float)(ChartMax - ChartMin) / (float)rc.Height;
+			float valPerPixel = (float)(ChartMax - ChartMin) / rc.Height;
 
 			StringFormat sfx = new StringFormat();
 			sfx.Alignment = StringAlignment.Far;
@@ -269,7 +269,7 @@ namespace WelvaRa.Drawings
 			}
 			// This starts half a bar left of the axis because every non-stacked bar first moves x
 			// by one bar width.
-			int x = (int)((float)-0.5 * barWidth) + rc.X;
+			int x = (int)(-0.5f * barWidth) + rc.X;
 			// This is the pixel height of the zero line above the plot bottom.
 			int y1 = (int)((0 - ChartMin) / valPerPixel);
 
@@ -297,30 +297,28 @@ namespace WelvaRa.Drawings
 						if ((prevVal > 0) != (val > 0)) { x += barWidth; }
 						// This is the top of the stacked piece, measured from the zero line: the
 						// run total so far, raised by the value only when it is positive.
-						int height = (int)(((val > 0 ? val : 0) + runTotal) / valPerPixel);
+						int top = (int)(((val > 0 ? val : 0) + runTotal) / valPerPixel);
 						runTotal += val;
-						// In this branch `width` holds the vertical size of the stacked piece in
-						// pixels, not a horizontal width.
-						int width = (int)Math.Abs(val / valPerPixel);
+						int barHeight = (int)Math.Abs(val / valPerPixel);
 						if (bar.UseHatchStyle)
 						{
 							g.FillRectangle(new HatchBrush(bar.Style, TextColor, bar.Color),
-								x, rc.Bottom - height - y1, barWidth, width);
+								x, rc.Bottom - top - y1, barWidth, barHeight);
 						}
 						else
 						{
 							g.FillRectangle(new SolidBrush(bar.Color),
-								x, rc.Bottom - height - y1, barWidth, width);
+								x, rc.Bottom - top - y1, barWidth, barHeight);
 						}
 						g.DrawRectangle(new Pen(new SolidBrush(TextColor)),
-							x, rc.Bottom - height - y1, barWidth, width);
+							x, rc.Bottom - top - y1, barWidth, barHeight);
 						if (bar.ShowValueOnBar)
 						{
 							// The value text uses a gray chosen against the bar colour so that it
 							// stays readable.
 							g.DrawString(" " + val.ToString(), Font,
 							new SolidBrush(Lib.GetGrayScaleContrastColor(bar.Color)),
-							new RectangleF(x, rc.Bottom - height - y1, barWidth, width), sfv);
+							new RectangleF(x, rc.Bottom - top - y1, barWidth, barHeight), sfv);
 						}
 					}
 					else
@@ -329,31 +327,31 @@ namespace WelvaRa.Drawings
 						runTotal = val;
 						// This is the signed height in pixels. Positive bars extend up from the
 						// zero line and negative ones down from it.
-						int width = (int)(val / valPerPixel);
+						int barHeight = (int)(val / valPerPixel);
 						if (bar.UseHatchStyle)
 						{
 							g.FillRectangle(new HatchBrush(bar.Style, TextColor, bar.Color),
-								x, rc.Bottom - y1 - (width > 0 ? width : 0), barWidth,
-								(int)Math.Abs((width))
+								x, rc.Bottom - y1 - (barHeight > 0 ? barHeight : 0), barWidth,
+								Math.Abs(barHeight)
 							);
 						}
 						else
 						{
 							g.FillRectangle(new SolidBrush(bar.Color),
-								x, rc.Bottom - y1 - (width > 0 ? width : 0), barWidth,
-								(int)Math.Abs((width))
+								x, rc.Bottom - y1 - (barHeight > 0 ? barHeight : 0), barWidth,
+								Math.Abs(barHeight)
 							);
 						}
 						g.DrawRectangle(new Pen(new SolidBrush(TextColor)),
-							x, rc.Bottom - y1 - (width > 0 ? width : 0), barWidth,
-							(int)Math.Abs((width))
+							x, rc.Bottom - y1 - (barHeight > 0 ? barHeight : 0), barWidth,
+							Math.Abs(barHeight)
 						);
 						if (bar.ShowValueOnBar)
 						{
 							g.DrawString(" " + val.ToString(), Font,
 							new SolidBrush(Lib.GetGrayScaleContrastColor(bar.Color)),
-							new RectangleF(x, rc.Bottom - y1 - (width > 0 ? width : 0), barWidth,
-							(int)Math.Abs((width))), sfv);
+							new RectangleF(x, rc.Bottom - y1 - (barHeight > 0 ? barHeight : 0), barWidth,
+							Math.Abs(barHeight)), sfv);
 						}
 					}
 					prevVal = val;
@@ -442,23 +440,23 @@ namespace WelvaRa.Drawings
 			bcdr.XAxisLabelVertical = this.XAxisLabelVertical;
 			bcdr.ShowXAxisGrid = this.ShowXAxisGrid;
 			bcdr.BarWidth = this.BarWidth;
-			BarChartData.BarChartBarRow dataRow;
+			BarChartData.BarChartBarRow barRow;
 			foreach (BarChartBar bar in Bars)
 			{
-				dataRow = ds.BarChartBar.NewBarChartBarRow();
-				ds.BarChartBar.Rows.Add(dataRow);
-				dataRow.BarChartRow = bcdr;
-				bar.SaveToDataRow(dataRow);
+				barRow = ds.BarChartBar.NewBarChartBarRow();
+				ds.BarChartBar.Rows.Add(barRow);
+				barRow.BarChartRow = bcdr;
+				bar.SaveToDataRow(barRow);
 			}
-			BarChartData.BarChartItemRow dataRow2;
+			BarChartData.BarChartItemRow itemRow;
 			foreach (BarChartItem item in Items)
 			{
-				dataRow2 = ds.BarChartItem.NewBarChartItemRow();
-				ds.BarChartItem.Rows.Add(dataRow2);
-				dataRow2.BarChartRow = bcdr;
+				itemRow = ds.BarChartItem.NewBarChartItemRow();
+				ds.BarChartItem.Rows.Add(itemRow);
+				itemRow.BarChartRow = bcdr;
 				// Item values are written against the Bars list, so the bar order must match the
 				// order used when loading.
-				item.SaveToDataRow(dataRow2, Bars);
+				item.SaveToDataRow(itemRow, Bars);
 			}
 			return ds;
 		}
