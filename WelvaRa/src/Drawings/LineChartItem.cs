@@ -19,7 +19,7 @@ namespace WelvaRa.Drawings
         /// </summary>
         public Color Color = Color.Red;
         /// <summary>
-        /// gline width
+        /// line width
         /// </summary>
         public float LineWidth = 1.0F;
         /// <summary>

@@ -58,7 +58,7 @@ namespace WelvaRa.Drawings
         /// </summary>
         public float BorderWidth = 1.0F;
         /// <summary>
-        /// Shawdow depth, set zero to turn it off
+        /// Shadow depth, set zero to turn it off
         /// </summary>
         public int ShadowDepth = 3;
         /// <summary>
@@ -179,7 +179,7 @@ namespace WelvaRa.Drawings
             {
                 // The radius is limited by the shorter of horizontal and vertical room after
                 // padding; it can be zero or negative when padding exceeds that room.
-                int radius = (int)Math.Min((float)(c.X- PiePadding-locx), c.Y - br.Height - PiePadding-locy);
+                int radius = (int)Math.Min(c.X - PiePadding - locx, c.Y - br.Height - PiePadding - locy);
                 {
                     {
                         // Angles start at -90 so the first slice begins at the top and runs
@@ -215,8 +215,8 @@ namespace WelvaRa.Drawings
                                     coffy = 0;
                                     if (item.Offset > 0)
                                     {
-                                        coffx = (int)((double)item.Offset * Math.Cos((double)ct / 180.0 * Math.PI));
-                                        coffy = (int)((double)item.Offset * Math.Sin((double)ct / 180.0 * Math.PI));
+                                        coffx = (int)(item.Offset * Math.Cos(ct / 180.0 * Math.PI));
+                                        coffy = (int)(item.Offset * Math.Sin(ct / 180.0 * Math.PI));
                                         c.X += coffx;
                                         c.Y += coffy;
                                     }
@@ -261,8 +261,8 @@ namespace WelvaRa.Drawings
                                 textpady = 20;
                                 if (item.Offset > 0)
                                 {
-                                    coffx = (int)((double)item.Offset * Math.Cos((double)ct / 180.0 * Math.PI));
-                                    coffy = (int)((double)item.Offset * Math.Sin((double)ct / 180.0 * Math.PI));
+                                    coffx = (int)(item.Offset * Math.Cos(ct / 180.0 * Math.PI));
+                                    coffy = (int)(item.Offset * Math.Sin(ct / 180.0 * Math.PI));
                                     c.X += coffx;
                                     c.Y += coffy;
                                 }
@@ -295,17 +295,17 @@ namespace WelvaRa.Drawings
                                     // The leader line runs from 10 pixels inside the edge to 20
                                     // pixels outside, where the label is anchored.
                                     g.DrawLine(new Pen(new SolidBrush(TextColor)),
-                                        new Point((int)(c.X + (radius - 10) * Math.Cos((double)ct / 180.0 * Math.PI)),
-                                                  (int)(c.Y + (radius - 10) * Math.Sin((double)ct / 180.0 * Math.PI))),
-                                        new Point((int)(c.X + ((radius + textpadx)) * Math.Cos((double)ct / 180.0 * Math.PI)),
-                                                   (int)(c.Y + ((radius + textpady)) * Math.Sin((double)ct / 180.0 * Math.PI)))
+                                        new Point((int)(c.X + (radius - 10) * Math.Cos(ct / 180.0 * Math.PI)),
+                                                  (int)(c.Y + (radius - 10) * Math.Sin(ct / 180.0 * Math.PI))),
+                                        new Point((int)(c.X + (radius + textpadx) * Math.Cos(ct / 180.0 * Math.PI)),
+                                                   (int)(c.Y + (radius + textpady) * Math.Sin(ct / 180.0 * Math.PI)))
                                         );
                                     // The ".00" format omits a leading zero, so 0.005 is shown as
                                     // .50% and 0.25 as 25.00%.
                                     g.DrawString((item.Value * 100.0f).ToString(".00") + "%", Font,
                                         new SolidBrush(TextColor),
-                                        (float)((int)(c.X + ((radius + textpadx)) * Math.Cos((double)ct / 180.0 * Math.PI)) + xoff),
-                                        (float)((int)(c.Y + ((radius + textpady)) * Math.Sin((double)ct / 180.0 * Math.PI)) + yoff)
+                                        (int)(c.X + (radius + textpadx) * Math.Cos(ct / 180.0 * Math.PI)) + xoff,
+                                        (int)(c.Y + (radius + textpady) * Math.Sin(ct / 180.0 * Math.PI)) + yoff
                                         );
                                 }
                                 if (item.Offset > 0)
