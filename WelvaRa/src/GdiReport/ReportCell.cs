@@ -17,14 +17,9 @@ namespace WelvaRa.GdiReport
 	{
 		public ReportGroup Group = null;
 		public ReportTable Table = null;
-		
-		/// <summary>
-		/// The public keyword here applies to BackgroundColor below the comment.
-		/// </summary>
-		public
 
 		// properties relating to backgrounds
-		Color BackgroundColor = Color.Transparent;
+		public Color BackgroundColor = Color.Transparent;
 		public bool ExtendBackgroundColorToBottom = true;
 
 		// properties relating to borders
@@ -338,7 +333,7 @@ namespace WelvaRa.GdiReport
 			}
 		}
 
-		void ReportCellFromDataSet(DataSet ds, ReportRow headerTemplateRow, ReportRow gridTemplateRow, ReportRow footerTemplateRo)
+		void ReportCellFromDataSet(DataSet ds, ReportRow headerTemplateRow, ReportRow gridTemplateRow, ReportRow footerTemplateRow)
 		{
 			ArrayList rows = GetGroupRowsForDataSetReportCell(ds);
 			
@@ -346,7 +341,7 @@ namespace WelvaRa.GdiReport
 			{
 				if (i < rows.Count)
 				{
-					ReportCell tableCell = new ReportCell(ds.Tables[i], headerTemplateRow, gridTemplateRow, footerTemplateRo);
+					ReportCell tableCell = new ReportCell(ds.Tables[i], headerTemplateRow, gridTemplateRow, footerTemplateRow);
 					tableCell.SetBorders(0);
 
 					((ReportRow) rows[i]).Cells.Add(tableCell);

@@ -99,11 +99,11 @@ namespace WelvaRa.GdiReport
 			}
 
 			{	// Repeat Row 
-				ReportRow rowRow = new ReportRow();
+				ReportRow footerRow = new ReportRow();
 				foreach (ReportCell col in gridTemplateRow.Cells)
 				{
 					cell = new ReportCell();
-					rowRow.Cells.Add(cell);
+					footerRow.Cells.Add(cell);
 					cell.Width = col.Width;
 					cell.WidthSizeMode = col.WidthSizeMode;
 					cell.Format.Alignment = StringAlignment.Center;
@@ -114,7 +114,7 @@ namespace WelvaRa.GdiReport
 						col.LeftBorderColor, col.RightBorderColor, col.TopBorderColor, col.BottomBorderColor);
 					cell.SetMargins(col.LeftMargin, col.RightMargin, col.TopMargin, col.BottomMargin);
 				}
-				ReportCellFromDataTable(tbl, headerRow, gridTemplateRow, rowRow);
+				ReportCellFromDataTable(tbl, headerRow, gridTemplateRow, footerRow);
 			}
 		}
 
