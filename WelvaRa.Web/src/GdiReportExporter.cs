@@ -358,13 +358,13 @@ namespace WelvaRa.Web
       // Sum of the percentage weights, used below to share out what is left. Each cell's weight is
       // taken relative to this sum rather than to 100, so weights 30 and 30 split the space in
       // half.
-      float sumBXW = 0;
+      float sumW = 0;
 
       foreach (ReportCell cell in rptRow.Cells)
       {
         if (cell.WidthSizeMode == ReportCellSizeMode.Percentage)
         {
-          sumBXW += cell.Width;
+          sumW += cell.Width;
         }
         else if (cell.WidthSizeMode == ReportCellSizeMode.Absolute)
         {
@@ -388,7 +388,7 @@ namespace WelvaRa.Web
           // Example: row width 500 with one 100 point cell gives 400 left; weights 25 and 75 then
           // get 100 and 300. If the row has no percentage cells this line never runs, so the zero
           // sum is not divided by.
-          exW = (float)Math.Round(avlW * cell.Width / sumBXW);
+          exW = (float)Math.Round(avlW * cell.Width / sumW);
         }
         // Point-sized cells keep their own width unchanged. Any fractional result is rounded up to
         // whole pixels before the cell is exported.

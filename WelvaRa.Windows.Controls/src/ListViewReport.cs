@@ -91,7 +91,7 @@ namespace WelvaRa.Windows.Controls
 			WelvaRa.GdiReport.ReportGroup rgroup = new WelvaRa.GdiReport.ReportGroup();
 			
 			//Header
-			rgroup.Header.SetBorders(0,(float) 0.3, 0, (float) 0.3);
+			rgroup.Header.SetBorders(0, 0.3f, 0, 0.3f);
 			rgroup.Header.Table = new WelvaRa.GdiReport.ReportTable();
 			WelvaRa.GdiReport.ReportRow rrow1 = new WelvaRa.GdiReport.ReportRow();
 			rgroup.Header.Table.Rows.Add(rrow1);
@@ -112,7 +112,7 @@ namespace WelvaRa.Windows.Controls
 					rcel1.BackgroundColor = Color.FromKnownColor(KnownColor.Control);
 					rcel1.Text = lvw.Columns[i].Text;
 					rcel1.TextColor = Color.FromKnownColor(KnownColor.ControlText);
-					rcel1.SetBorders((float) 0.3, 0, (float) 0.3, 0);
+					rcel1.SetBorders(0.3f, 0, 0.3f, 0);
 					rcel1.SetMargins(2);
 
 				}
@@ -120,7 +120,7 @@ namespace WelvaRa.Windows.Controls
 
 
 			//Content
-			rgroup.Content.SetBorders(0,(float) 0.3, 0, (float) 0.3);
+			rgroup.Content.SetBorders(0, 0.3f, 0, 0.3f);
 			rgroup.Content.Table = new WelvaRa.GdiReport.ReportTable();
 			// Only the selected items are printed. With nothing selected the group keeps its
 			// header and footer but has no body rows.
@@ -135,7 +135,7 @@ namespace WelvaRa.Windows.Controls
 						WelvaRa.GdiReport.ReportCell rcel2 = new WelvaRa.GdiReport.ReportCell();
 						rrow2.Cells.Add(rcel2);
 						rcel2.Width = lvw.Columns[j].Width;
-						rcel2.SetBorders((float) 0.3, 0, (float) 0.3, 0);
+						rcel2.SetBorders(0.3f, 0, 0.3f, 0);
 						rcel2.SetMargins(2);
 
 						// Each column's on-screen text alignment carries over to its printed
@@ -168,7 +168,7 @@ namespace WelvaRa.Windows.Controls
 
 
 			//Footer
-			rgroup.Footer.SetBorders(0,(float) 0.3, 0, (float) 0.3);
+			rgroup.Footer.SetBorders(0, 0.3f, 0, 0.3f);
 			rgroup.Footer.Table = new WelvaRa.GdiReport.ReportTable();
 			WelvaRa.GdiReport.ReportRow rrow3 = new WelvaRa.GdiReport.ReportRow();
 			rgroup.Footer.Table.Rows.Add(rrow3);
@@ -185,7 +185,7 @@ namespace WelvaRa.Windows.Controls
 					rcel3.BackgroundColor = Color.FromKnownColor(KnownColor.Control);
 					rcel3.Text = lvw.Columns[i].Text;
 					rcel3.TextColor = Color.FromKnownColor(KnownColor.ControlText);
-					rcel3.SetBorders((float) 0.3, 0, (float) 0.3, 0);
+					rcel3.SetBorders(0.3f, 0, 0.3f, 0);
 					rcel3.SetMargins(2);
 
 				}

@@ -22,7 +22,7 @@ namespace WelvaRa
 		/// </summary>
 		public static int RoundToNearest(int Num, int Nearest, string Mode)
 		{
-			double newnum = (double)Num / (double)Nearest;
+			double newnum = (double)Num / Nearest;
 			int ret = 0;
 			if (Mode == "ceil")
 				ret = (int)Math.Ceiling(newnum);
@@ -104,7 +104,6 @@ namespace WelvaRa
 			int r = color.R;
 			int g = color.G;
 			int b = color.B;
-			int a = color.A;
 
 			int gr = (r + g + b) / 3;
 			if (gr >= 128)
@@ -151,8 +150,7 @@ namespace WelvaRa
 			if (r.Length == 1) r = "0" + r;
 			if (g.Length == 1) g = "0" + g;
 			if (b.Length == 1) b = "0" + b;
-			string ret = "#" + r + g + b;
-			return ret;
+			return "#" + r + g + b;
 		}
 
 		public static byte[] GetPictureBytes(Image img)
