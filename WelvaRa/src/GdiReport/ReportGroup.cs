@@ -27,17 +27,17 @@ namespace WelvaRa.GdiReport
 		/// </summary>
 		public ReportGroup(DataTable tbl)
 		{
-			ReportCellFromDataTable(tbl);
+			ReportGroupFromDataTable(tbl);
 		}
 
 		public ReportGroup(DataTable tbl, ReportRow gridTemplateRow)
 		{
-			ReportCellFromDataTable(tbl, gridTemplateRow);
+			ReportGroupFromDataTable(tbl, gridTemplateRow);
 		}
 
 		public ReportGroup(DataTable tbl, ReportRow headerTemplateRow, ReportRow gridTemplateRow, ReportRow footerTemplateRow)
 		{
-			ReportCellFromDataTable(tbl, headerTemplateRow, gridTemplateRow, footerTemplateRow);
+			ReportGroupFromDataTable(tbl, headerTemplateRow, gridTemplateRow, footerTemplateRow);
 		}
 
 		/// <summary>
@@ -60,26 +60,26 @@ namespace WelvaRa.GdiReport
 		/// Each column becomes a template cell named after it, with thin left, right and top
 		/// borders and no bottom border.
 		/// </summary>
-		private void ReportCellFromDataTable(DataTable tbl)
+		private void ReportGroupFromDataTable(DataTable tbl)
 		{
-			ReportRow headerRow = new ReportRow();
+			ReportRow gridTemplateRow = new ReportRow();
 			ReportCell cell = null;
 			foreach (DataColumn col in tbl.Columns)
 			{
 				cell = new ReportCell();
-				headerRow.Cells.Add(cell);
+				gridTemplateRow.Cells.Add(cell);
 				cell.Name = col.ColumnName;
 				cell.SetBorders(0.3f, 0.3f, 0.3f, 0f);
 				cell.SetMargins(2);
 			}
-			ReportCellFromDataTable(tbl, headerRow);
+			ReportGroupFromDataTable(tbl, gridTemplateRow);
 		}
 
 		/// <summary>
 		/// The header row takes its captions from the template cell names, centred on a silver
 		/// background.
 		/// </summary>
-		private void ReportCellFromDataTable(DataTable tbl, ReportRow gridTemplateRow)
+		private void ReportGroupFromDataTable(DataTable tbl, ReportRow gridTemplateRow)
 		{
 			ReportRow headerRow = new ReportRow();
 			ReportCell cell = null;
@@ -114,14 +114,14 @@ namespace WelvaRa.GdiReport
 						col.LeftBorderColor, col.RightBorderColor, col.TopBorderColor, col.BottomBorderColor);
 					cell.SetMargins(col.LeftMargin, col.RightMargin, col.TopMargin, col.BottomMargin);
 				}
-				ReportCellFromDataTable(tbl, headerRow, gridTemplateRow, footerRow);
+				ReportGroupFromDataTable(tbl, headerRow, gridTemplateRow, footerRow);
 			}
 		}
 
 		/// <summary>
 		/// A null template leaves that section's cell untouched.
 		/// </summary>
-		private void ReportCellFromDataTable(DataTable tbl, ReportRow headerTemplateRow, ReportRow gridTemplateRow, ReportRow footerTemplateRow)
+		private void ReportGroupFromDataTable(DataTable tbl, ReportRow headerTemplateRow, ReportRow gridTemplateRow, ReportRow footerTemplateRow)
 		{
 			ReportRow row = null;
 			ReportCell cell = null;
